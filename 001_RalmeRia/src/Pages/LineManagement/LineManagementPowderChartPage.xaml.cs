@@ -1,0 +1,77 @@
+using System;
+using RalmeRia.Ble.Interfaces;
+using RalmeRia.Helpers;
+using RalmeRia.Properties;
+using RalmeRia.ViewModels.LineManagement;
+using Xamarin.Forms;
+
+namespace RalmeRia.Pages.LineManagement
+{
+    public partial class LineManagementPowderChartPage
+    {
+        private readonly IBleGattDevice _gattDevice;
+
+        public LineManagementPowderChartPage(IBleGattDevice gattDevice)
+        {
+            InitializeComponent();
+            BindingContext = Vm;
+            // The null check has to come before the title line, which reads gattDevice.Name, and
+            // before the toolbar handlers, which capture _gattDevice.
+            _gattDevice = gattDevice ?? throw new ArgumentNullException(nameof(gattDevice));
+            // iOS gets an empty title; other platforms show the device name and the chart name.
+            Vm.Title = (Device.RuntimePlatform == "iOS")
+                ? string.Empty
+                : $"{gattDevice.Name} - {AppResourceStrings.Powderflow}";
+
+            // The four characteristic IDs differ only in the 0a01 to 0a04 group, and each one
+            // picks the data set for one view.
+            var hourlyToolbarItem = CreateToolbarItem(AppResourceStrings.Hourly, "2f6e3968-0a01-4994-9098-6e9245699fb3", AppResourceStrings.Hours, 0);
+            var dailyToolbarItem = CreateToolbarItem(AppResourceStrings.Daily, "2f6e3968-0a02-4994-9098-6e9245699fb3", AppResourceStrings.Days, 1);
+            var monthlyToolbarItem = CreateToolbarItem(AppResourceStrings.Monthly, "2f6e3968-0a03-4994-9098-6e9245699fb3", AppResourceStrings.Months, 2);
+            var yearlyToolbarItem = CreateToolbarItem(AppResourceStrings.Annual, "2f6e3968-0a04-4994-9098-6e9245699fb3", AppResourceStrings.Years, 3);
+
+            ToolbarItems.Add(hourlyToolbarItem);
+            ToolbarItems.Add(dailyToolbarItem);
+            ToolbarItems.Add(monthlyToolbarItem);
+            ToolbarItems.Add(yearlyToolbarItem);
+        }
+
+        private ToolbarItem CreateToolbarItem(string title, string characteristicId, string xAxisText, int prio)
+        {
+            return new ToolbarItem(title, string.Empty, async () =>
+                {
+                    var chartData = await ChartHelper.GetPowderChartData(characteristicId, _gattDevice);
+                    var chart = ChartHelper.CreateChart(title, xAxisText, ChartHelper.GetYAxisText(),
+                        Color.FromHex("333333"), Color.White, chartData, double.MinValue, true);
+                    Content = chart;
+                }, ToolbarItemOrder.Primary, prio)
+            {
+                // This overrides the Primary passed above: toolbar items stay in the bar on iOS
+                // and go to the secondary menu elsewhere.
+                Order = (Device.RuntimePlatform == "iOS") ? ToolbarItemOrder.Primary : ToolbarItemOrder.Secondary
+            };
+        }
+
+        private static LineManagementPowderChartViewModel Vm => App.Locator.LineManagementPowderChart;
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+
+            Vm.RegisterMessages();
+
+            // This repeats the hourly toolbar item's ID and labels, so the view shown on opening
+            // matches tapping Hourly; keep the two in step.
+            var chartData = await ChartHelper.GetPowderChartData("2f6e3968-0a01-4994-9098-6e9245699fb3", _gattDevice);
+            var chart = ChartHelper.CreateChart(AppResourceStrings.Hourly, AppResourceStrings.Hours, ChartHelper.GetYAxisText(),
+                Color.FromHex("333333"), Color.White, chartData, double.MinValue, true);
+            Content = chart;
+        }
+
+        protected override async void OnDisappearing()
+        {
+            base.OnDisappearing();
+            await Vm.OnDisappearingAsync();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace RalmeRia.Services
+{
+    public interface IVersionService
+    {
+        /// <summary>
+        /// Returns the app version as display text.
+        /// </summary>
+        string GetVersion();
+    }
+}

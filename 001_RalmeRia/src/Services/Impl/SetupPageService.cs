@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using RalmeRia.Ble.Interfaces;
+using RalmeRia.Common;
+using RalmeRia.Dtos;
+using RalmeRia.Helpers;
+using RalmeRia.ViewModels.Ble;
+using Xamarin.Forms;
+using static RalmeRia.Helpers.FirmwareUpdateHelper;
+
+namespace RalmeRia.Services.Impl
+{
+	/// <summary>
+	/// Service behind the setup page: it reads device information, timing data, alarm reports and
+	/// parameters over GATT, and starts firmware updates.
+	/// </summary>
+	public class SetupPageService : ISetupPageService
+    {
+
+        private readonly IBleService _bleService;
+        private readonly ILogger _logger;
+        /// <summary>
+        /// Created with one slot (1, 1), but this class never waits on it or releases it.
+        /// </summary>
+        private readonly SemaphoreSlim _semaphoneSlim;
+
+        public SetupPageService(IBleService bleService, ILogger logger)
+        {
+            _bleService = bleService;
+            _logger = logger;
+            _semaphoneSlim = new SemaphoreSlim(1, 1);
+        }
+
+        /// <summary>
+        /// Every scan result is wrapped in a fresh BleDeviceViewModel, so resubscribing creates new
+        /// view models.
+        /// </summary>
+        public async Task<IObservable<BleDeviceViewModel>> SearchNearbyOptiStarsAsync()
+        {
+            var observeResult = await _bleService.SearchNearbyOptiStarsAsync();
+            return observeResult.Select(x =>
+            {
+                var model = new BleDeviceViewModel(x);
+                return model;
+            });
+        }
+
+        /// <summary>
+        /// Each call builds its own FirmwareUpdateHelper, so two updates share no helper state.
+        /// </summary>
+        public IObservable<Progress> UpdateFirmware(IBleGattDevice device, StmFile firmwareFile)
+        {
+            var service = new FirmwareUpdateHelper();
+            return service.Update(device, firmwareFile);
+        }
+
+
+        public async Task<string> GetSoftwareRevision(IBleGattDevice device)
+        {
+            // 0000180a is the standard Bluetooth SIG Device Information service in its 128-bit
+            // base UUID form.
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("0000180a-0000-1000-8000-00805f9b34fb"));
+            string title = await characteristicHelper.GetSoftwareRevision();
+            // Padding NUL bytes from the fixed-length characteristic are removed, so "1.2\0\0"
+            // becomes "1.2".
+            return title.TrimEnd('\0');
+        }
+
+        public async Task<string> GetHardwareRevision(IBleGattDevice device)
+        {
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("0000180a-0000-1000-8000-00805f9b34fb"));
+            var title = await characteristicHelper.GetHardwareRevision();
+            return title.TrimEnd('\0');
+        }
+
+        public async Task<string> GetSerialNumber(IBleGattDevice device)
+        {
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("0000180a-0000-1000-8000-00805f9b34fb"));
+            var title = await characteristicHelper.GetSerialNumber();
+            return title.TrimEnd('\0');
+        }
+
+		/// <summary>
+		/// Operating time and trigger time come from the same lifetime record, so each call does a
+		/// full read and keeps one field.
+		/// </summary>
+		public async Task<uint> GetOperatingTime(IBleGattDevice device)
+        {
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0a00-4994-9098-6e9245699fb3"));
+			var result = await characteristicHelper.GetLifetimeProductivityData("2f6e3968-0a05-4994-9098-6e9245699fb3");
+            return result.PowerOnTime;
+        }
+
+        public async Task<uint> GetTriggerTime(IBleGattDevice device)
+        {
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0a00-4994-9098-6e9245699fb3"));
+			var result = await characteristicHelper.GetLifetimeProductivityData("2f6e3968-0a05-4994-9098-6e9245699fb3");
+			return result.ActiveTime;
+        }
+
+		public async Task<AlarmReportStruct> GetAlarmReport(IBleGattDevice device)
+		{
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0600-4994-9098-6e9245699fb3"));
+            var result = await characteristicHelper.GetAlarmReportingData();
+			return result;
+		}
+
+		/// <summary>
+		/// The twelve reads run one after another on one helper, never in parallel. A failing read
+		/// stops the method, and nothing partial is returned.
+		/// </summary>
+		public async Task<List<SetupParameterStruct>> GetSetupParameter(IBleGattDevice device)
+		{
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0300-4994-9098-6e9245699fb3"));
+			var currentLimitHardware = await characteristicHelper.GetSetupParameter("2f6e3968-0301-4994-9098-6e9245699fb3");
+			var currentLimitSoftware = await characteristicHelper.GetSetupParameter("2f6e3968-0302-4994-9098-6e9245699fb3");
+			var voltageLowerLimitSoftware = await characteristicHelper.GetSetupParameter("2f6e3968-0303-4994-9098-6e9245699fb3");
+			var voltageUpperLimitSoftware = await characteristicHelper.GetSetupParameter("2f6e3968-0304-4994-9098-6e9245699fb3");
+			var cutOffCurrent = await characteristicHelper.GetSetupParameter("2f6e3968-0305-4994-9098-6e9245699fb3");
+			var controllerState = await characteristicHelper.GetSetupParameter("2f6e3968-0306-4994-9098-6e9245699fb3");
+			var wakeupRadioSource = await characteristicHelper.GetSetupParameter("2f6e3968-0307-4994-9098-6e9245699fb3");
+			var beaconInterval = await characteristicHelper.GetSetupParameter("2f6e3968-0308-4994-9098-6e9245699fb3");
+			var accelerationToleranceHardware = await characteristicHelper.GetSetupParameter("2f6e3968-0309-4994-9098-6e9245699fb3");
+			var timeoutAdvertising = await characteristicHelper.GetSetupParameter("2f6e3968-030a-4994-9098-6e9245699fb3");
+			var timeoutConnection = await characteristicHelper.GetSetupParameter("2f6e3968-030b-4994-9098-6e9245699fb3");
+			var bleTxPower = await characteristicHelper.GetSetupParameter("2f6e3968-030c-4994-9098-6e9245699fb3");
+
+			// The list order follows the 0301 to 030c characteristic order. Callers that pick
+			// entries by position rely on it.
+			return new List<SetupParameterStruct>()
+			{
+				currentLimitHardware,
+				currentLimitSoftware,
+				voltageLowerLimitSoftware,
+				voltageUpperLimitSoftware,
+				cutOffCurrent,
+				controllerState,
+				wakeupRadioSource,
+				beaconInterval,
+				accelerationToleranceHardware,
+				timeoutAdvertising,
+				timeoutConnection,
+				bleTxPower
+			};
+		}
+
+		/// <summary>
+		/// Ten configuration characteristics are read in sequence, from 0401 to 040a, under the
+		/// 0400 service.
+		/// </summary>
+		public async Task<List<CommandValueStruct>> GetConfigurationParameter(IBleGattDevice device)
+		{
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0400-4994-9098-6e9245699fb3"));
+			var currentLimitHardware = await characteristicHelper.GetConfigParameter("2f6e3968-0401-4994-9098-6e9245699fb3");
+			var currentLimitSoftware = await characteristicHelper.GetConfigParameter("2f6e3968-0402-4994-9098-6e9245699fb3");
+			var currentMeasurementTimeout = await characteristicHelper.GetConfigParameter("2f6e3968-0403-4994-9098-6e9245699fb3");
+			var currentMeasurementThreshold = await characteristicHelper.GetConfigParameter("2f6e3968-0404-4994-9098-6e9245699fb3");
+			var voltageControllerTimeout = await characteristicHelper.GetConfigParameter("2f6e3968-0405-4994-9098-6e9245699fb3");
+			var voltageControllerThresholdLow = await characteristicHelper.GetConfigParameter("2f6e3968-0406-4994-9098-6e9245699fb3");
+			var voltageControllerThresholdHigh = await characteristicHelper.GetConfigParameter("2f6e3968-0407-4994-9098-6e9245699fb3");
+			var measurementState = await characteristicHelper.GetConfigParameter("2f6e3968-0408-4994-9098-6e9245699fb3");
+			var accelerationToleranceHardware = await characteristicHelper.GetConfigParameter("2f6e3968-0409-4994-9098-6e9245699fb3");
+			var accelerationToleranceSoftware = await characteristicHelper.GetConfigParameter("2f6e3968-040a-4994-9098-6e9245699fb3");
+
+			// Entries are in characteristic order, 0401 first and 040a last.
+			return new List<CommandValueStruct>()
+			{
+				currentLimitHardware,
+				currentLimitSoftware,
+				currentMeasurementTimeout,
+				currentMeasurementThreshold,
+				voltageControllerTimeout,
+				voltageControllerThresholdLow,
+				voltageControllerThresholdHigh,
+				measurementState,
+				accelerationToleranceHardware,
+				accelerationToleranceSoftware,
+			};
+		}
+    }
+}
