@@ -53,7 +53,7 @@ namespace RalmeRia.Ble
 
             if (!EnsureAdapterIsOn())
             {
-                return Observable.Throw<BleGattDevice>(new InvalidOperationException(Properties.ResourceStrings.Error_Adapter_State_Invalid));
+                return Observable.Throw<BleGattDevice>(new InvalidOperationException(string.Format(Properties.ResourceStrings.Error_Adapter_State_Invalid, CrossBleAdapter.Current.Status)));
             }
 
             // Paired devices are read once per search; a device paired while the scan runs still
@@ -82,7 +82,7 @@ namespace RalmeRia.Ble
                             // Devices not in the stored list are reported as unpaired and
                             // ungrouped.
                             var deviceFound = storedPairedDevicesById.ContainsKey(scanResult.Device.Uuid);
-                            var deviceGroup = deviceFound ? storedPairedDevicesById[scanResult.Device.Uuid].Group : DeviceGroup.Ungrouped;
+                            var deviceGroup = deviceFound ? storedPairedDevicesById[scanResult.Device.Uuid].Group : DeviceGroup.None;
                             return new BleGattDevice(scanResult.Device, _storageService, _logger, deviceGroup, deviceFound);
                         }))
                 .Distinct(x => x.Id);
@@ -107,7 +107,7 @@ namespace RalmeRia.Ble
                 .Select(device =>
                 {
                     var deviceFound = storedPairedDevicesById.ContainsKey(device.Uuid);
-                    var deviceGroup = deviceFound ? storedPairedDevicesById[device.Uuid].Group : DeviceGroup.Ungrouped;
+                    var deviceGroup = deviceFound ? storedPairedDevicesById[device.Uuid].Group : DeviceGroup.None;
                     return new BleGattDevice(device, _storageService, _logger, deviceGroup, deviceFound);
                 });
         }

@@ -92,7 +92,7 @@ namespace RalmeRia.Ble.WrapperClasses
             // a failed bond.
             if (!_device.IsConnected())
                 return
-                    Observable.Start(() => _device.Connect(new ConnectionConfig { AutoConnect = false }))
+                    Observable.Defer(() => Observable.Start(() => _device.Connect(new ConnectionConfig { AutoConnect = false })))
                               .Select(_ => _device.WhenStatusChanged())
                               .Switch()
                               .SkipWhile(x => x == ConnectionStatus.Connecting)
