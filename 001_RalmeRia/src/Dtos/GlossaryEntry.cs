@@ -8,8 +8,8 @@ namespace RalmeRia.Dtos
         public GlossaryEntry(string key, string valueDe, string valueEn)
         {
             Key = key;
-            ValueEn = valueDe;
-            ValueDe = valueEn;
+            ValueEn = valueEn;
+            ValueDe = valueDe;
         }
 
         public string Key { get; }

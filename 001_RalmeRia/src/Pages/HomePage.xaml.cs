@@ -18,7 +18,7 @@ namespace RalmeRia.Pages
         {
             base.OnSizeAllocated(width, height);
             
-            var margin = (Thickness) Application.Current.Resources["ElementMargin"];
+            var margin = (Thickness) Xamarin.Forms.Application.Current.Resources["ElementMargin"];
             // Each cell is half the parent width minus the margin's left plus right. For example,
             // a width of 400 with 8 on each side gives 184.
             var sizeRequest = (ParentGrid.Width / 2 - (margin.HorizontalThickness));

@@ -21,7 +21,7 @@ namespace RalmeRia.Selectors
 		protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
 		{
 			// A template property left unset returns null here.
-			if (item is MicroAmpereListItemViewModel) {
+			if (item is ApplicationDetailElectricCurrentItemViewModel) {
 				return this.ElectricCurrentTemplate;
 			}
 

@@ -5,12 +5,10 @@ using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using RalmeRia.Ble.Interfaces;
-using RalmeRia.Constants;
 using RalmeRia.Dtos;
 using RalmeRia.Helpers;
 using RalmeRia.ViewModels;
 using RalmeRia.ViewModels.Ble;
-using static RalmeRia.Dtos.Enumerations;
 using static RalmeRia.Helpers.FirmwareUpdateHelper;
 
 namespace RalmeRia.Services

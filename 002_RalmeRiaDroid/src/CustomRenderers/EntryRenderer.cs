@@ -4,6 +4,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AColor = Android.Graphics.Color;
 
+[assembly: ExportRenderer(typeof(Entry), typeof(RalmeRia.Droid.CustomRenderers.EntryRenderer))]
+
 namespace RalmeRia.Droid.CustomRenderers
 {
     /// <summary>

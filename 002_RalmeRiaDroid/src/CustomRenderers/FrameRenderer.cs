@@ -6,6 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ViewGroup = Android.Views.ViewGroup;
 
+[assembly: ExportRenderer(typeof(Frame), typeof(RalmeRia.Droid.CustomRenderers.FrameRenderer))]
+
 namespace RalmeRia.Droid.CustomRenderers
 {
     public class FrameRenderer : Xamarin.Forms.Platform.Android.FrameRenderer

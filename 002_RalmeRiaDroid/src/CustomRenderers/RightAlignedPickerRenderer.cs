@@ -4,6 +4,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AGravity = Android.Views.GravityFlags;
 
+[assembly: ExportRenderer(typeof(Picker), typeof(RalmeRia.Droid.CustomRenderers.RightAlignedPickerRenderer))]
+
 namespace RalmeRia.Droid.CustomRenderers
 {
     public class RightAlignedPickerRenderer : PickerRenderer

@@ -2,7 +2,6 @@ using System;
 using RalmeRia.Common;
 using Android.App;
 using Android.Content;
-using Android.Text;
 
 namespace RalmeRia.Droid.Services
 {

@@ -48,7 +48,7 @@ namespace RalmeRia.Droid.Services
                 {
                     // file: URIs point into shared storage, so storage permission is requested
                     // first; content: URIs are read through their provider.
-                    await _storageService.EnsureStoragePermissions(AppResourceStrings.Firmware_Import_Storage_Permission_Justification);
+                    await _storageService.EnsureStoragePermissions(AppResourceStrings.Firmware_Import_Storage_Permission_Justification, null);
                     stmFile = CreateStmFileFromFileIntent(context, intent);
                 }
                 else if (string.Equals(intent.Scheme, ContentScheme, StringComparison.OrdinalIgnoreCase))
@@ -66,7 +66,7 @@ namespace RalmeRia.Droid.Services
             catch (Exception ex)
             {
                 _logger.Debug($"Failed to handle FileIntent.{Environment.NewLine}{ex.Message}");
-                await _dialogService.AlertAsync(AppResourceStrings.Firmware_Import_Message_Error, AppResourceStrings.Success);
+                await _dialogService.AlertAsync(AppResourceStrings.Firmware_Import_Message_Error, AppResourceStrings.Error_Loading_Failed);
             }
         }
 

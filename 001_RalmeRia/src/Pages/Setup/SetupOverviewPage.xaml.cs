@@ -1,6 +1,5 @@
 using System;
 using RalmeRia.Ble.Interfaces;
-using RalmeRia.Helpers.Attributes;
 using RalmeRia.ViewModels.Setup;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -8,7 +7,6 @@ using Xamarin.Forms.Xaml;
 namespace RalmeRia.Pages.Setup
 {
 
-    [XamlFilePath("Pages/Setup/SetupOverviewPage.xaml")]
     public partial class SetupOverviewPage : ContentPageBase<SetupOverviewViewModel>
     {
 

@@ -121,10 +121,12 @@ namespace RalmeRia.ViewModels.Application
                 {
                     IsBusy = true;
 
-                    // Set the value in the original unit
-                    CommandValue.Value = SetValueInCurrentUnit();
+                    // Set the value in the original unit, on a copy so a second save converts
+                    // from the shown unit again
+                    var commandValue = CommandValue;
+                    commandValue.Value = SetValueInCurrentUnit();
 
-                    var value = CommandValue.ToByteArray();
+                    var value = commandValue.ToByteArray();
 
                     await WriteValue(value).WithLoadingIndicator(_dialogService);
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using RalmeRia.Ble;
 using RalmeRia.Ble.Interfaces;
-using RalmeRia.Ble.Misc;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using ReactiveUI;
@@ -39,7 +38,7 @@ namespace RalmeRia.ViewModels.Ble
         /// An ungrouped device shows a platform-specific hint for assigning a group: swipe on iOS,
         /// long press elsewhere.
         /// </summary>
-        public string Description => Group != DeviceGroup.Unknown ?
+        public string Description => Group != DeviceGroup.None ?
              $"Group {Group}" :
              (Xamarin.Forms.Device.RuntimePlatform == "iOS") ? "Swipe - Group" : "Long press - Group";
 

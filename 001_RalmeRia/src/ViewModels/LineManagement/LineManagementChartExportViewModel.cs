@@ -117,7 +117,6 @@ namespace RalmeRia.ViewModels.LineManagement
                 // Cancellation is checked only between chart steps, so a chart read already
                 // running finishes first.
                 _tokenSource.Cancel();
-                _tokenSource.Dispose();
             }
             else
             {
@@ -166,6 +165,7 @@ namespace RalmeRia.ViewModels.LineManagement
             }
             finally
             {
+                _tokenSource.Dispose();
                 CancelRestartText = AppResourceStrings.Create_PDF;
                 // This runs last so the status text reflects whether PdfCreated was set.
                 IsBusy = false;

@@ -30,7 +30,7 @@ namespace RalmeRia.ViewModels.LineManagement
         private string _injectorInsertSleeveValue;
         private bool _isBusy;
         private string _powderHoseValue;
-        private Ble.Interfaces.IBleGattDevice _gattDevice;
+        private RalmeRia.Ble.Interfaces.IBleGattDevice _gattDevice;
         private bool _gunNozzleNeedsMaintenance;
         private bool _powderHoseNeedsMaintenance;
         private bool _gunElectrodeHolderNeedsMaintenance;
@@ -57,7 +57,7 @@ namespace RalmeRia.ViewModels.LineManagement
         public RelayCommand ResetGunNozzleCommand { get; }
         public RelayCommand ResetPowderHoseCommand { get; }
 
-        public void Initialize(Ble.Interfaces.IBleGattDevice gattDevice)
+        public void Initialize(RalmeRia.Ble.Interfaces.IBleGattDevice gattDevice)
         {
             _gattDevice = gattDevice ?? throw new ArgumentNullException(nameof(gattDevice));
             Title = string.Format(AppResourceStrings.Line_Management_Maintenance_Counter_Title, gattDevice.Name);

@@ -1,5 +1,4 @@
 using RalmeRia.Helpers;
-using RalmeRia.Ble.Dtos;
 using RalmeRia.Ble.Interfaces;
 using RalmeRia.Properties;
 using RalmeRia.Common;
@@ -108,15 +107,14 @@ namespace RalmeRia.ViewModels.LineManagement
             {
                 try
                 {
-                    await device.Connect();
-
+                    // The report read connects, so an unreachable unit still gets its row and a notice.
                     var vm = new MultiListItemViewModel(device);
                     var item = new DeviceListItem(device);
 
                     try
                     {
                         // The row is added before the report is read, so a device that fails still
-                        // appears and still counts toward the divisor in UpdateTotals.
+                        // appears; UpdateTotals counts only the rows that loaded.
                         Items.Add(vm);
                         var report = await _lineManagementPageService.GetProductivityLifetimeReport(device);
 
@@ -134,7 +132,7 @@ namespace RalmeRia.ViewModels.LineManagement
 
                         // Averages are recomputed after each device, so the header updates as the
                         // loop progresses.
-                        UpdateTotals(Items.Count);
+                        UpdateTotals(Items.Count(x => x.Hours != null));
                         // Disconnect is skipped when the report read throws, so a failed device
                         // remains connected.
                         device.Disconnect();
@@ -156,8 +154,8 @@ namespace RalmeRia.ViewModels.LineManagement
         }
 
         /// <summary>
-        /// deviceCount includes rows whose load failed. Example: 10 h and 20 h on three rows give
-        /// 10, not 15.
+        /// deviceCount is the number of rows that loaded. Example: 10 h and 20 h with a third row
+        /// that failed give 15.
         /// </summary>
         void UpdateTotals(int deviceCount)
         {

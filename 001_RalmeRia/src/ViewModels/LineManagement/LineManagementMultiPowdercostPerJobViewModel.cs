@@ -57,8 +57,8 @@ namespace RalmeRia.ViewModels.LineManagement
 
             ImageName = ImageNamePlay;
             StartStopCommand = new RelayCommand(StartStop);
-            // Export is allowed only when jobs exist and no job is running. StartStop re-evaluates
-            // this only after a stop, not after a start.
+            // Export is allowed only when jobs exist and no job is running; JobIsRunning
+            // re-evaluates this.
             ExportCommand = new RelayCommand(Export, () => _lineManagementPageService.JobList.Any() && JobIsRunning == false);
         }
 
@@ -93,12 +93,13 @@ namespace RalmeRia.ViewModels.LineManagement
         public bool JobIsRunning
         {
             get => _jobIsRunning;
-            // Setting this does not raise property-changed for JobIsRunning itself; only ImageName
-            // notifies the view.
+            // Setting this does not raise property-changed for JobIsRunning itself; ImageName
+            // notifies the view and Export's state is re-queried.
             set
             {
                 _jobIsRunning = value;
                 ImageName = _jobIsRunning ? ImageNameStop : ImageNamePlay;
+                ExportCommand.RaiseCanExecuteChanged();
             }
         }
 
