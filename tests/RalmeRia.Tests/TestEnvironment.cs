@@ -15,7 +15,8 @@ using Xunit;
 namespace RalmeRia.Tests
 {
     /// <summary>
-    /// Gives a test its own folder: app data (RALMERIA_APPDATA), documents, and a units file for the
+    /// Gives a test its own folder: app data (RALMERIA_APPDATA), shared storage with its documents
+    /// (RALMERIA_STORAGE), and a units file for the
     /// BLE stand-in (RALMERIA_BLE_UNITS), the shipped one unless the test passes its own.
     /// </summary>
     public sealed class TestEnvironment : IDisposable
@@ -27,6 +28,7 @@ namespace RalmeRia.Tests
             var unitsFile = Path.Combine(Folder, "units.json");
             File.WriteAllText(unitsFile, unitsJson ?? File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "units.json")));
             Environment.SetEnvironmentVariable("RALMERIA_APPDATA", Path.Combine(Folder, "appdata"));
+            Environment.SetEnvironmentVariable("RALMERIA_STORAGE", Path.Combine(Folder, "storage"));
             Environment.SetEnvironmentVariable("RALMERIA_BLE_UNITS", unitsFile);
             Environment.SetEnvironmentVariable("RALMERIA_REFUSED_PERMISSIONS", refusedPermissions);
             CrossBleAdapter.Reset();
@@ -34,7 +36,7 @@ namespace RalmeRia.Tests
 
         public string Folder { get; }
         public string AppDataFolder => Path.Combine(Folder, "appdata");
-        public string DocumentsFolder => Path.Combine(Folder, "documents");
+        public string DocumentsFolder => Path.Combine(Folder, "storage", "Documents");
 
         public void Dispose()
         {
