@@ -145,7 +145,7 @@ namespace RalmeRia.Launcher
                     done.SetException(ex);
                 }
             });
-            if (!done.Task.Wait(DefaultTimeout))
+            if (Task.WaitAny(new Task[] { done.Task }, DefaultTimeout) < 0)
                 throw new TimeoutException($"The main thread did not finish in time.{System.Environment.NewLine}{Output}");
             return done.Task.GetAwaiter().GetResult();
         }
