@@ -15,6 +15,8 @@ namespace RalmeRia.ViewModels.Application
     public class CommandValueListItem : ApplicationDetailListItemViewModel
     {
         protected readonly NorvedexSettings Settings;
+        private float _min;
+        private float _max;
 
         public CommandValueListItem(
             INorvedexDialogService dialogService,
@@ -49,29 +51,31 @@ namespace RalmeRia.ViewModels.Application
 
             var value = await characteristicHelper.GetCommandValue(CharacteristicId);
 
-            // The device reports in its base unit. The value is converted once here for display,
-            // and converted back on save.
-            value.Value = GetValueInCurrentUnit(value);
+            // The device reports in its base unit. The value and its range are converted once here
+            // for display, and the value is converted back on save.
+            value.Value = GetValueInCurrentUnit(value.Value);
+            _min = GetValueInCurrentUnit(value.Min);
+            _max = GetValueInCurrentUnit(value.Max);
 
             CommandValue = value;
 
             OldValue = Value = value.Value.ToString(_decimalFormat);
 
             // The allowed range comes from the device's own Min and Max, not from the app.
-            ErrorText = string.Format(AppResourceStrings.Value_Validation_Message, CommandValue.Min, CommandValue.Max);
+            ErrorText = string.Format(AppResourceStrings.Value_Validation_Message, _min, _max);
         }
 
-        private float GetValueInCurrentUnit(CommandValueStruct cmdVal)
+        private float GetValueInCurrentUnit(float value)
         {
             // Units that are not air units are passed through unchanged.
             if (!Settings.AirUnits.Contains(UnitString))
             {
-                return cmdVal.Value;
+                return value;
             }
 
             return UnitString == "Nm³/h" ?
-                cmdVal.Value :
-                ConversionHelper.Nm3ToScfm(cmdVal.Value);
+                value :
+                ConversionHelper.Nm3ToScfm(value);
         }
 
         private float SetValueInCurrentUnit()
@@ -161,7 +165,7 @@ namespace RalmeRia.ViewModels.Application
                 return res;
             }
 
-            if (newValue < CommandValue.Min || newValue > CommandValue.Max)
+            if (newValue < _min || newValue > _max)
             {
                 // Out-of-range text is still kept in Value so the user can see and edit it, but
                 // CommandValue is not updated.
