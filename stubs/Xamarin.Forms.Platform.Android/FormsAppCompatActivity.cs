@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms' FormsAppCompatActivity: hosts the Xamarin.Forms Application. As the
 // platform's renderers would, it sends Appearing/Disappearing when pages show or hide (main page,
-// flyout detail, NavigationPage push and pop) and shows alerts. What it shows goes to standard
+// flyout detail, NavigationPage push and pop, and, as AppCompat does by default, pause and resume)
+// and shows alerts. What it shows goes to standard
 // output: "[page] appearing|disappearing|pushed|popped <Type> \"<Title>\"", "[alert] title: message"
 // and "[confirm] title: message -> accept" (the accept button is pressed).
 using System;
@@ -37,6 +38,7 @@ namespace Xamarin.Forms.Platform.Android
             if (_started)
             {
                 _application.SendResume();
+                Show(_application.MainPage);
                 return;
             }
             _started = true;
@@ -48,6 +50,8 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnPause();
             _application?.SendSleep();
+            if (_started)
+                Hide(_application.MainPage);
         }
 
         protected override void OnDestroy()
@@ -56,7 +60,6 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             if (_application == null)
                 return;
-            Hide(_application.MainPage);
             _application.PropertyChanging -= OnPropertyChanging;
             _application.PropertyChanged -= OnPropertyChanged;
         }

@@ -1,6 +1,7 @@
 // Stand-in for Android's activity manager and ActivityThread: on the main looper it creates the
 // activity an intent names (OnCreate, then OnResume after pausing the one resumed before) and
-// finishes activities (OnPause, OnDestroy, then the one below resumes).
+// finishes activities (OnPause, OnDestroy, then the one below resumes); another app's activity
+// pauses the resumed one, which resumes when the user comes back.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -51,6 +52,14 @@ namespace Android.App
                     top = Stack[Stack.Count - 1];
             if (Resumed == null && top != null)
                 Resume(top);
+        });
+
+        internal static void CoverAndReturn() => Post(() =>
+        {
+            var activity = Resumed;
+            Pause();
+            if (activity != null && !activity.IsFinishing)
+                Resume(activity);
         });
 
         private static void Post(Action action)

@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android's Android.Content.Context: the base of activities and the application.
-// An intent naming no activity of the app goes to another app: it is written as "[intent] ...".
+// An intent naming no activity of the app goes to another app: it is written as "[intent] ...",
+// and that app covers the resumed activity until the user comes straight back from it.
 using System;
 using Android.App;
 using Android.Content.PM;
@@ -19,7 +20,10 @@ namespace Android.Content
             if (intent.Component != null)
                 ActivityThread.Launch(intent);
             else
+            {
                 Console.WriteLine($"[intent] {intent}");
+                ActivityThread.CoverAndReturn();
+            }
         }
     }
 }
