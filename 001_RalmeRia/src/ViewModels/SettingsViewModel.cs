@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using GalaSoft.MvvmLight.Views;
 using RalmeRia.Common;
 using RalmeRia.Common.Messages;
 using RalmeRia.Dtos;
@@ -18,15 +17,16 @@ namespace RalmeRia.ViewModels
     public class SettingsViewModel : ViewModelBase
     {
         private readonly IStorageService _storageService;
-        private readonly INavigationService _navigationService;
 
-        public SettingsViewModel(IStorageService storageService, INavigationService navigationService)
+        public SettingsViewModel(IStorageService storageService)
         {
             _storageService = storageService;
-            _navigationService = navigationService;
             Settings = new NorvedexSettings();
             Settings.RestoreDefaults();
             OldSettings = new NorvedexSettings();
+            // The pickers keep these lists: a new list would clear their selection.
+            WeightUnits = Settings.WeightUnits;
+            AirUnits = Settings.AirUnits;
 
             SaveCommand = new RelayCommand(Save);
             CancelCommand = new RelayCommand(Cancel);
@@ -43,9 +43,9 @@ namespace RalmeRia.ViewModels
 
         public RelayCommand DeletePairingDataCommand { get; }
 
-        public List<string> WeightUnits => Settings.WeightUnits;
+        public List<string> WeightUnits { get; }
 
-        public List<string> AirUnits => Settings.AirUnits;
+        public List<string> AirUnits { get; }
 
         public string PricePerWeightUnit => $"Price per {SelectedItemWeight} [{Currency}]";
 
@@ -151,7 +151,6 @@ namespace RalmeRia.ViewModels
         {
             await _storageService.WriteObjectToFile(Settings, AppConstants.SettingsFolder, AppConstants.SettingsFilename);
             Messenger.Default.Send(new UserNotifyMessage("Info", "Settings were saved."));
-            _navigationService.GoBack();
         }
 
         private void Cancel()
@@ -165,7 +164,6 @@ namespace RalmeRia.ViewModels
             Settings.PowderHose = OldSettings.PowderHose;
             Settings.InjectorInsertSleeve = OldSettings.InjectorInsertSleeve;
             RaisePropertyChanged(string.Empty);
-            _navigationService.GoBack();
         }
 
         private async void DeletePairingData()
