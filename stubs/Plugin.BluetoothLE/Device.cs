@@ -1,5 +1,5 @@
 // Stands in for Plugin.BluetoothLE's device, GATT service and characteristic: a unit held in memory,
-// with the firmware update service (f000) answering its commands.
+// with the firmware update service (f000) answering its commands and the maintenance counters (0706) reset as written.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +13,7 @@ namespace Plugin.BluetoothLE
     {
         private static readonly Guid FirmwareCommand = Guid.Parse("2f6e3968-f001-4994-9098-6e9245699fb3");
         private static readonly Guid FirmwareData = Guid.Parse("2f6e3968-f002-4994-9098-6e9245699fb3");
+        private static readonly Guid MaintenanceCounters = Guid.Parse("2f6e3968-0706-4994-9098-6e9245699fb3");
 
         private readonly UnitDef _unit;
         private readonly BehaviorSubject<ConnectionStatus> _status;
@@ -66,8 +67,12 @@ namespace Plugin.BluetoothLE
             ? _services.ToObservable<IGattService>()
             : Observable.Throw<IGattService>(new InvalidOperationException($"{Name} is not connected")));
 
-        internal void OnWritten(GattCharacteristic characteristic, byte[] data)
+        /// <summary>Returns the value the characteristic holds after the write.</summary>
+        internal byte[] OnWritten(GattCharacteristic characteristic, byte[] old, byte[] data)
         {
+            // The four maintenance counters: a counter written as 0 is reset, any other keeps its time.
+            if (characteristic.Uuid == MaintenanceCounters && data.Length == 16 && old.Length == 16)
+                return Enumerable.Range(0, 16).Select(i => BitConverter.ToUInt32(data, i / 4 * 4) == 0 ? (byte)0 : old[i]).ToArray();
             if (characteristic.Uuid == FirmwareData)
             {
                 _imageBytes += data.Length;
@@ -79,6 +84,7 @@ namespace Plugin.BluetoothLE
                     response = data[0] == 0x03 ? _imageBytes : 0;
                 characteristic.Notify(new[] { data[0] }.Concat(BitConverter.GetBytes(response)).ToArray());
             }
+            return data;
         }
     }
 
@@ -135,8 +141,7 @@ namespace Plugin.BluetoothLE
         {
             lock (_device)
             {
-                _value = value.ToArray();
-                _device.OnWritten(this, value);
+                _value = _device.OnWritten(this, _value, value.ToArray());
             }
             return new CharacteristicGattResult(this, value);
         });
