@@ -152,6 +152,8 @@ namespace RalmeRia.Tests
                 settings.SelectedItemAir = "scfm";
                 settings.SaveCommand.Execute(null);
             });
+            app.WaitForOutput("[toast] Settings were saved.");
+            app.OnMain(() => app.CurrentPage.Navigation.PopAsync());
             app.WaitFor(() => app.CurrentPage is HomePage);
 
             var detail = Tap(app, OpenList(app, 1), "OptiStar 42");
