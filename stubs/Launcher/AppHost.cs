@@ -85,6 +85,8 @@ namespace RalmeRia.Launcher
             host._looper = Looper.PrepareMainLooper();
             host.OnMain(() =>
             {
+                // As ReactiveUI's Android platform does: its main-thread scheduler runs on the main looper.
+                ReactiveUI.RxApp.MainThreadScheduler = new System.Reactive.Concurrency.SynchronizationContextScheduler(SynchronizationContext.Current);
                 var appType = AppAssembly.GetTypes().Single(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
                 var application = (Application)Activator.CreateInstance(appType, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
                 application.OnCreate();
