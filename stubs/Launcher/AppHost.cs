@@ -81,6 +81,7 @@ namespace RalmeRia.Launcher
             // A new process would build the Locator afresh: it registers the app's services again.
             typeof(Locator).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(null);
             Messenger.Reset();
+            Plugin.BluetoothLE.CrossBleAdapter.Reset();
             Xamarin.Forms.Application.ClearCurrent();
             host._looper = Looper.PrepareMainLooper();
             host.OnMain(() =>

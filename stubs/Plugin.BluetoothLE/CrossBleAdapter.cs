@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Plugin.BluetoothLE
 {
@@ -36,15 +37,28 @@ namespace Plugin.BluetoothLE
     public class Adapter
     {
         private readonly List<Device> _devices;
+        private readonly string _path;
 
-        private Adapter(UnitsFile file)
+        private Adapter(UnitsFile file, string path)
         {
             Status = file.Adapter.Status;
             Features = file.Adapter.Features;
-            _devices = file.Units.Select(u => new Device(u, file.Services)).ToList();
+            _path = path;
+            _devices = file.Units.Select(u => new Device(u, file.Services, KeepBond)).ToList();
         }
 
-        internal static Adapter Load(string path) => new Adapter(JsonConvert.DeserializeObject<UnitsFile>(File.ReadAllText(path)));
+        internal static Adapter Load(string path) => new Adapter(JsonConvert.DeserializeObject<UnitsFile>(File.ReadAllText(path)), path);
+
+        /// <summary>A new bond outlasts the process, as the OS keeps it: it is written back to the units file.</summary>
+        private void KeepBond(Guid id)
+        {
+            lock (_devices)
+            {
+                var file = JObject.Parse(File.ReadAllText(_path));
+                file["units"].First(u => (Guid)u["id"] == id)["bonded"] = true;
+                File.WriteAllText(_path, file.ToString());
+            }
+        }
 
         public AdapterStatus Status { get; private set; }
         public AdapterFeatures Features { get; }

@@ -16,13 +16,15 @@ namespace Plugin.BluetoothLE
         private static readonly Guid MaintenanceCounters = Guid.Parse("2f6e3968-0706-4994-9098-6e9245699fb3");
 
         private readonly UnitDef _unit;
+        private readonly Action<Guid> _keepBond;
         private readonly BehaviorSubject<ConnectionStatus> _status;
         private readonly List<GattService> _services;
         private int _imageBytes;
 
-        public Device(UnitDef unit, IEnumerable<ServiceDef> services)
+        public Device(UnitDef unit, IEnumerable<ServiceDef> services, Action<Guid> keepBond)
         {
             _unit = unit;
+            _keepBond = keepBond;
             Bonded = unit.Bonded;
             _status = new BehaviorSubject<ConnectionStatus>(unit.Connected ? ConnectionStatus.Connected : ConnectionStatus.Disconnected);
             _services = services.Select(s => new GattService(this, s, unit.Values)).ToList();
@@ -44,11 +46,8 @@ namespace Plugin.BluetoothLE
             {
                 await Task.Delay(100);
                 _status.OnNext(ConnectionStatus.Connected);
-                if (Bonded || _unit.AcceptsPairing)
-                {
-                    Bonded = true;
+                if (Bond())
                     return;
-                }
                 await Task.Delay(100);
                 _status.OnNext(ConnectionStatus.Disconnected);
             });
@@ -61,7 +60,18 @@ namespace Plugin.BluetoothLE
 
         public IObservable<ConnectionStatus> WhenStatusChanged() => _status.AsObservable();
 
-        public IObservable<bool> PairingRequest() => Observable.Start(() => Bonded = Bonded || _unit.AcceptsPairing);
+        public IObservable<bool> PairingRequest() => Observable.Start(Bond);
+
+        /// <summary>A unit that accepts pairing is bonded, and the bond is kept as the OS keeps it.</summary>
+        private bool Bond()
+        {
+            if (!Bonded && _unit.AcceptsPairing)
+            {
+                Bonded = true;
+                _keepBond(Uuid);
+            }
+            return Bonded;
+        }
 
         public IObservable<IGattService> DiscoverServices() => Observable.Defer(() => Status == ConnectionStatus.Connected
             ? _services.ToObservable<IGattService>()
