@@ -73,29 +73,17 @@ namespace Xamarin.Forms.Platform.Android
             args.SetResult(args.Accept != null);
         });
 
-        private void OnPropertyChanging(object sender, PropertyChangingEventArgs e)
-        {
-            if (!_started)
-                return;
-            if (sender is Xamarin.Forms.Application app && e.PropertyName == nameof(app.MainPage))
-                Hide(app.MainPage);
-            else if (sender is FlyoutPage flyout && e.PropertyName == nameof(FlyoutPage.Detail))
-                Hide(flyout.Detail);
-            else if (sender is FlyoutPage flyout2 && e.PropertyName == nameof(FlyoutPage.Flyout))
-                Hide(flyout2.Flyout);
-        }
+        private void OnPropertyChanging(object sender, PropertyChangingEventArgs e) => Hide(ChangedPage(sender, e.PropertyName));
 
-        private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (!_started)
-                return;
-            if (sender is Xamarin.Forms.Application app && e.PropertyName == nameof(app.MainPage))
-                Show(app.MainPage);
-            else if (sender is FlyoutPage flyout && e.PropertyName == nameof(FlyoutPage.Detail))
-                Show(flyout.Detail);
-            else if (sender is FlyoutPage flyout2 && e.PropertyName == nameof(FlyoutPage.Flyout))
-                Show(flyout2.Flyout);
-        }
+        private void OnPropertyChanged(object sender, PropertyChangedEventArgs e) => Show(ChangedPage(sender, e.PropertyName));
+
+        // The page that a change of the main page, or of a flyout's detail or flyout, hides or shows once started.
+        private Page ChangedPage(object sender, string propertyName) =>
+            !_started ? null
+            : sender is Xamarin.Forms.Application app && propertyName == nameof(app.MainPage) ? app.MainPage
+            : sender is FlyoutPage flyout && propertyName == nameof(FlyoutPage.Detail) ? flyout.Detail
+            : sender is FlyoutPage flyoutPage && propertyName == nameof(FlyoutPage.Flyout) ? flyoutPage.Flyout
+            : null;
 
         private void Show(Page page)
         {
