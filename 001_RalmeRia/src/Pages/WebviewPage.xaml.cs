@@ -55,6 +55,10 @@ namespace RalmeRia.Pages
             {
                 if (e.Url.Contains("mailto:"))
                 {
+                    // Mail and PDF links go to their apps; the web view does not load them, so
+                    // no Navigated follows to clear the spinner.
+                    e.Cancel = true;
+                    Vm.IsBusy = false;
                     var receiver = e.Url.Substring(7);
                     await Email.ComposeAsync(new Xamarin.Essentials.EmailMessage
                     {
@@ -66,6 +70,8 @@ namespace RalmeRia.Pages
                 }
                 else if (e.Url.Contains(".pdf"))
                 {
+                    e.Cancel = true;
+                    Vm.IsBusy = false;
                     Device.OpenUri(new Uri(e.Url));
                 }
             }

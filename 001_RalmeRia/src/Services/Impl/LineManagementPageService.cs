@@ -88,16 +88,21 @@ namespace RalmeRia.Services.Impl
         {
             foreach (var gattDevice in gattDevices)
             {
-                // Readings are taken one device at a time; if any read throws, later devices get
-                // no job and the failing device stays connected.
-                var productivityLifetimeReport = await GetProductivityLifetimeReport(gattDevice);
-                // Each call appends, so starting the same device twice leaves two jobs and EndJob
-                // only ends the first.
-                JobList.Add(new Job(gattDevice, productivityLifetimeReport.ActiveTime, productivityLifetimeReport.AccPowerAmount));
-
-                // The device is disconnected after each reading so connections do not accumulate
-                // across the loop.
-                gattDevice.Disconnect();
+                try
+                {
+                    // Readings are taken one device at a time; if any read throws, later devices
+                    // get no job.
+                    var productivityLifetimeReport = await GetProductivityLifetimeReport(gattDevice);
+                    // Each call appends, so starting the same device twice leaves two jobs and
+                    // EndJob ends the newest.
+                    JobList.Add(new Job(gattDevice, productivityLifetimeReport.ActiveTime, productivityLifetimeReport.AccPowerAmount));
+                }
+                finally
+                {
+                    // The device is disconnected after each reading, also a failed one, so
+                    // connections do not accumulate across the loop.
+                    gattDevice.Disconnect();
+                }
             }
         }
 
@@ -105,14 +110,20 @@ namespace RalmeRia.Services.Impl
         {
             foreach (var gattDevice in gattDevices)
             {
-                var productivityLifetimeReport = await GetProductivityLifetimeReport(gattDevice);
-                // Jobs are matched by device reference equality, so EndJob only finds a job when
-                // given the same device instances passed to StartJob; devices with no recorded job
-                // are read but neither ended nor disconnected.
-                var job = JobList.FirstOrDefault(x => x.GattDevice == gattDevice);
-                if (job != null)
+                try
                 {
-                    job.EndJob(productivityLifetimeReport.ActiveTime, productivityLifetimeReport.AccPowerAmount);
+                    var productivityLifetimeReport = await GetProductivityLifetimeReport(gattDevice);
+                    // Jobs are matched by device reference equality, so EndJob only finds a job when
+                    // given the same device instances passed to StartJob; devices with no recorded
+                    // job are read but not ended. The newest job of the device is the running one.
+                    var job = JobList.LastOrDefault(x => x.GattDevice == gattDevice);
+                    if (job != null)
+                    {
+                        job.EndJob(productivityLifetimeReport.ActiveTime, productivityLifetimeReport.AccPowerAmount);
+                    }
+                }
+                finally
+                {
                     gattDevice.Disconnect();
                 }
             }

@@ -176,6 +176,8 @@ namespace RalmeRia.ViewModels.Application
                 {
                     success = false;
                     _logger.Warn($"Failed to communicate with device {Environment.NewLine}{e}");
+                    if (!SingleOptistarMode)
+                        device.Disconnect();
                 }
                 finally
                 {

@@ -42,8 +42,7 @@ namespace RalmeRia.ViewModels.LineManagement
             _logger = logger;
             _storageService = storageService;
 
-            // All commands are disabled while busy, but IsBusy raises CanExecuteChanged only for
-            // RefreshCommand, so the reset buttons are not re-queried when it flips.
+            // All commands are disabled while busy; IsBusy re-queries each of them when it flips.
             RefreshCommand = new RelayCommand(OnRefreshCommand, () => !IsBusy);
             ResetInjectorInsertSleeveCommand = new RelayCommand(OnResetInjectorInsertSleeve, () => !IsBusy);
             ResetGunElectrodeHolderCommand = new RelayCommand(OnResetGunElectrodeHolder, () => !IsBusy);
@@ -118,6 +117,10 @@ namespace RalmeRia.ViewModels.LineManagement
             {
                 Set(ref _isBusy, value);
                 RefreshCommand.RaiseCanExecuteChanged();
+                ResetInjectorInsertSleeveCommand.RaiseCanExecuteChanged();
+                ResetGunElectrodeHolderCommand.RaiseCanExecuteChanged();
+                ResetGunNozzleCommand.RaiseCanExecuteChanged();
+                ResetPowderHoseCommand.RaiseCanExecuteChanged();
             }
         }
 

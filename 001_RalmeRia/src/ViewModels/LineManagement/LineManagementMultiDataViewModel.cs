@@ -133,8 +133,6 @@ namespace RalmeRia.ViewModels.LineManagement
                         // Averages are recomputed after each device, so the header updates as the
                         // loop progresses.
                         UpdateTotals(Items.Count(x => x.Hours != null));
-                        // Disconnect is skipped when the report read throws, so a failed device
-                        // remains connected.
                         device.Disconnect();
                     }
                     catch (Exception ex)
@@ -142,6 +140,8 @@ namespace RalmeRia.ViewModels.LineManagement
                         Messenger.Default.Send(new UserNotifyMessage("Error", $"Loading failed for device with ID [{device.Name}]", true));
                         vm.IsBusyHours = vm.IsBusyPercentage = false;
                         _logger.Warn($"Loading failed for device with ID [{device.Name}{Environment.NewLine}{ex.Message}]");
+                        // A failed device is disconnected too, so its connection does not stay open.
+                        device.Disconnect();
                     }
                 }
                 catch (Exception ex)
