@@ -21,7 +21,7 @@ namespace RalmeRia.Droid
         {
             // Each message is prefixed with its level and a tab, since the log priority itself
             // never varies.
-            string formattedMessage = $"INFO:\t {message}]";
+            string formattedMessage = $"INFO:\t {message}";
             Log.Debug(
                 tag: "Norvedex.E-App",
                 msg: formattedMessage);
@@ -31,7 +31,7 @@ namespace RalmeRia.Droid
         {
             // Base handling runs first so its effect happens even if the device log call fails.
             base.Warn(message);
-            string formattedMessage = $"WARN:\t {message}]";
+            string formattedMessage = $"WARN:\t {message}";
             Log.Debug(
                 tag: "Norvedex.E-App",
                 msg: formattedMessage);
@@ -40,7 +40,7 @@ namespace RalmeRia.Droid
         public override void Error(string message)
         {
             base.Error(message);
-            string formattedMessage = $"ERROR:\t {message}]";
+            string formattedMessage = $"ERROR:\t {message}";
             Log.Debug(
                 tag: "Norvedex.E-App",
                 msg: formattedMessage);

@@ -74,8 +74,11 @@ namespace RalmeRia.Droid.Services
         {
             // For a file: URI, the last path segment gives the file name.
             string fileName = GetPlainFileName(intent.Data.LastPathSegment);
-            byte[] fileBytes = context.ContentResolver.OpenInputStream(intent.Data).ToArray();
-            return new StmFile(fileName, fileBytes) { DateAdded = DateTime.Now };
+            using (var stream = context.ContentResolver.OpenInputStream(intent.Data))
+            {
+                byte[] fileBytes = stream.ToArray();
+                return new StmFile(fileName, fileBytes) { DateAdded = DateTime.Now };
+            }
         }
 
         private StmFile CreateStmFileFromContentIntent(Context context, Intent intent)
@@ -86,8 +89,11 @@ namespace RalmeRia.Droid.Services
             {
                 cursor.MoveToFirst();
                 string fileName = GetPlainFileName(cursor.GetString(cursor.GetColumnIndex(OpenableColumns.DisplayName)));
-                byte[] fileBytes = context.ContentResolver.OpenInputStream(intent.Data).ToArray();
-                return new StmFile(fileName, fileBytes) { DateAdded = DateTime.Now };
+                using (var stream = context.ContentResolver.OpenInputStream(intent.Data))
+                {
+                    byte[] fileBytes = stream.ToArray();
+                    return new StmFile(fileName, fileBytes) { DateAdded = DateTime.Now };
+                }
             }
         }
 

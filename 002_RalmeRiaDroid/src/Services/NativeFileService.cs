@@ -32,7 +32,7 @@ namespace RalmeRia.Droid.Services
                     type = "text/csv";
                     break;
                 default:
-                    type = "application/octetstream";
+                    type = "application/octet-stream";
                     break;
             }
             var filetoshare = new Java.IO.File(path);
