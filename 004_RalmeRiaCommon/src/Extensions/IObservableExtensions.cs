@@ -29,14 +29,17 @@ namespace RalmeRia.Common.Extensions
             strategy = strategy ?? ExponentialBackoff;
             scheduler = scheduler ?? RxApp.TaskpoolScheduler;
             retryOnError = retryOnError ?? (e => true);
-            var attempt = 0;
-            // Retry counts every subscription, so retryCount 3 means three attempts in total. Only
-            // the first attempt starts immediately.
+            // Each subscriber counts its own attempts. Retry counts every subscription, so
+            // retryCount 3 means three attempts in total. Only the first attempt starts immediately.
             return Observable.Defer(() =>
-                    (++attempt == 1 ? source : source.DelaySubscription(strategy(attempt - 1), scheduler))
-                    .Select(Notification.CreateOnNext)
-                    .Catch((Exception e) => retryOnError(e) ? Observable.Throw<Notification<T>>(e) : Observable.Return(Notification.CreateOnError<T>(e)))
-            ).Retry(retryCount).Dematerialize();
+            {
+                var attempt = 0;
+                return Observable.Defer(() =>
+                        (++attempt == 1 ? source : source.DelaySubscription(strategy(attempt - 1), scheduler))
+                        .Select(Notification.CreateOnNext)
+                        .Catch((Exception e) => retryOnError(e) ? Observable.Throw<Notification<T>>(e) : Observable.Return(Notification.CreateOnError<T>(e)))
+                ).Retry(retryCount).Dematerialize();
+            });
         }
     }
 }
