@@ -162,13 +162,15 @@ namespace RalmeRia.Services.Implementations
                     File.Delete(filePath);
                 }
 
-                var file = File.Open(filePath, FileMode.Create);
-                // Rewinds so the whole stream is copied even when the caller left the position at
-                // the end after writing.
-                contentStream.Position = 0;
-                contentStream.CopyTo(file);
-                file.Flush();
-                file.Close();
+                using (var file = File.Open(filePath, FileMode.Create))
+                {
+                    // Rewinds so the whole stream is copied even when the caller left the position
+                    // at the end after writing.
+                    contentStream.Position = 0;
+                    contentStream.CopyTo(file);
+                    file.Flush();
+                    file.Close();
+                }
 
                 return filePath;
             }
