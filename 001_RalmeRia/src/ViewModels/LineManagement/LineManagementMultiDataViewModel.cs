@@ -133,13 +133,15 @@ namespace RalmeRia.ViewModels.LineManagement
                         // Averages are recomputed after each device, so the header updates as the
                         // loop progresses.
                         UpdateTotals(Items.Count(x => x.Hours != null));
-                        device.Disconnect();
                     }
                     catch (Exception ex)
                     {
                         Messenger.Default.Send(new UserNotifyMessage("Error", $"Loading failed for device with ID [{device.Name}]", true));
                         vm.IsBusyHours = vm.IsBusyPercentage = false;
                         _logger.Warn($"Loading failed for device with ID [{device.Name}{Environment.NewLine}{ex.Message}]");
+                    }
+                    finally
+                    {
                         // A failed device is disconnected too, so its connection does not stay open.
                         device.Disconnect();
                     }
