@@ -10,15 +10,15 @@ namespace RalmeRia.Common.Extensions
         /// Inserts sorted an item into a list.
         /// </summary>
         // This extension method adds the passed item to the passed instance of the <see cref="IList{T}"/> base.
-        // the postion where the element is inserted is determined by the passed comparision method.
+        // the position where the element is inserted is determined by the passed comparison method.
         // https://stackoverflow.com/a/86619 http://www.java2s.com/Tutorial/CSharp/0300__Collections/InsertElementsitopositiononallSortingcriteria.htm
-        public static void InsertSorted<T>(this IList<T> list, T item, System.Func<T, T, int> comparision) where T : class
+        public static void InsertSorted<T>(this IList<T> list, T item, System.Func<T, T, int> comparison) where T : class
         {
             // The list must already be sorted by the comparison. The new item goes before the
             // first element that compares greater, so it lands after any equal elements. For
             // example, inserting 3 into [1,3,5] gives [1,3,3,5], with the new 3 second. Each
             // insert is a linear scan.
-            var listItem = list.FirstOrDefault(x => comparision(x, item) > 0);
+            var listItem = list.FirstOrDefault(x => comparison(x, item) > 0);
             // No greater element was found, which includes an empty list, so the item is appended.
             if (listItem is null)
                 list.Add(item);
