@@ -9,7 +9,7 @@ namespace RalmeRia.Common
         // declare AppName and all Guids for Norvedex.E-App
         public const string AppName = "Norvedex.E-App";
         /// <summary>
-        /// Kept as given. Its format matches the service identifiers below, but no part of it is
+        /// Its format matches the service identifiers below, but no part of it is
         /// meant to be read.
         /// </summary>
         public const string OptistarId = "00000000-0000-0000-0000-000780b4d8f3";
