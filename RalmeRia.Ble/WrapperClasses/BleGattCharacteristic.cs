@@ -101,7 +101,7 @@ namespace RalmeRia.Ble.WrapperClasses
 
                     // The responseless path must also be supported by the characteristic;
                     // otherwise every chunk uses an acknowledged write.
-                    if (writeWithoutResponse && CanWriteWithoutReponse(pos, bufferSize))
+                    if (writeWithoutResponse && CanWriteWithoutResponse(pos, bufferSize))
                     {
                         await _characteristic.WriteWithoutResponse(buffer).RetryWithBackoffStrategy().ToTask(cancellationToken);
                     }
@@ -125,7 +125,7 @@ namespace RalmeRia.Ble.WrapperClasses
                 .Select(x => new CharacteristicUpdate(x));
         }
 
-        private bool CanWriteWithoutReponse(int pos, int bufferSize)
+        private bool CanWriteWithoutResponse(int pos, int bufferSize)
         {
             // Every tenth full chunk is acknowledged so the peer can keep pace; with bufferSize
             // 20, pos 200 gives 10 % 10 == 0 and is acknowledged, while pos 220 gives 11 and is
