@@ -171,7 +171,7 @@ namespace RalmeRia.Ble
         /// </summary>
         private async Task<List<OptistarDevice>> GetStoredPairedDevices()
         {
-            var folderResults = await _storageService.ReadAllObjectsFromFolder<OptistarDevice>("Folder_PairedDevices")
+            var folderResults = await _storageService.ReadAllObjectsFromFolder<OptistarDevice>(AppConstants.PairedDevicesFolder)
                 .ConfigureAwait(false);
 
             var storedPairedDevices = folderResults.ToList();

@@ -46,7 +46,7 @@ namespace RalmeRia.Ble.WrapperClasses
             var optistarDevice = new OptistarDevice(Id, Name, deviceGroup);
             // The record is persisted before Group changes, so if the write throws, the in-memory
             // group keeps its old value.
-            await _storageService.WriteObjectToFile(optistarDevice, "Folder_PairedDevices", Id.ToString());
+            await _storageService.WriteObjectToFile(optistarDevice, AppConstants.PairedDevicesFolder, Id.ToString());
             Group = deviceGroup;
         }
 
@@ -163,11 +163,11 @@ namespace RalmeRia.Ble.WrapperClasses
             if (pairingSucceeded)
             {
                 var optistarDevice = new OptistarDevice(Id, Name, Group);
-                await _storageService.WriteObjectToFile(optistarDevice, "Folder_PairedDevices", Id.ToString());
+                await _storageService.WriteObjectToFile(optistarDevice, AppConstants.PairedDevicesFolder, Id.ToString());
                 HasLocalPairingData = true;
                 return this;
             }
-            await _storageService.RemoveSingleFileInFolder("Folder_PairedDevices", Id.ToString());
+            await _storageService.RemoveSingleFileInFolder(AppConstants.PairedDevicesFolder, Id.ToString());
             HasLocalPairingData = false;
             throw new PairingErrorException();
         }
