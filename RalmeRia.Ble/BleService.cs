@@ -9,7 +9,6 @@ using RalmeRia.Common;
 using RalmeRia.Common.Services;
 using RalmeRia.Services.Interfaces;
 using Plugin.BluetoothLE;
-using IDevice = Plugin.BluetoothLE.IDevice;
 
 namespace RalmeRia.Ble
 {

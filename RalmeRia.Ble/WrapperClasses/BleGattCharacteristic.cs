@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using RalmeRia.Ble.Interfaces;
 using RalmeRia.Common.Extensions;
 using Plugin.BluetoothLE;
-using Extensions = Plugin.BluetoothLE.Extensions;
 
 namespace RalmeRia.Ble.WrapperClasses
 {
