@@ -102,7 +102,7 @@ namespace RalmeRia.Ble.WrapperClasses
                               .Switch()
                               .Take(1)
                               .Timeout(TimeSpan.FromSeconds(5))
-                              .RetryWithBackoffStrategy(2, IObservableExtensions.ExponentialBackoff, null, null);
+                              .RetryWithBackoffStrategy(2, IObservableExtensions.ExponentialBackoff);
             // An already connected device is returned at once, with no status check and no retry.
             return Observable.Return(this);
         }
