@@ -31,12 +31,10 @@ namespace RalmeRia.Droid
         {
             base.OnCreate(bundle);
 
-            int toolbarResource = Resource.Layout.toolbar;
-            int tabLayoutResource = Resource.Layout.tabs;
-            TabLayoutResource = tabLayoutResource;
+            TabLayoutResource = Resource.Layout.tabs;
             // Toolbar and tab layouts must be set before Forms.Init and LoadApplication so the
             // Forms app picks them up.
-            ToolbarResource = toolbarResource;
+            ToolbarResource = Resource.Layout.toolbar;
 
             Xamarin.Forms.Forms.Init(this, bundle);
             LoadApplication(new App());

@@ -50,7 +50,7 @@ namespace RalmeRia.Droid.CustomRenderers
                     // line looks thinner on denser screens.
                     paint.StrokeWidth = 2;
                     paint.SetStyle(style);
-                    paint.Color = Android.Graphics.Color.White; ;
+                    paint.Color = Android.Graphics.Color.White;
 
                     canvas.DrawPath(path, paint);
                 }
