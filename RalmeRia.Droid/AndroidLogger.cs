@@ -1,4 +1,5 @@
 using Android.Util;
+using RalmeRia.Common;
 using RalmeRia.Helpers;
 
 namespace RalmeRia.Droid
@@ -13,7 +14,7 @@ namespace RalmeRia.Droid
         {
             string formattedMessage = $"DEBUG:\t {message}";
             Log.Debug(
-                tag: "Norvedex.E-App",
+                tag: AppConstants.AppName,
                 msg: formattedMessage);
         }
 
@@ -23,7 +24,7 @@ namespace RalmeRia.Droid
             // never varies.
             string formattedMessage = $"INFO:\t {message}";
             Log.Debug(
-                tag: "Norvedex.E-App",
+                tag: AppConstants.AppName,
                 msg: formattedMessage);
         }
 
@@ -33,7 +34,7 @@ namespace RalmeRia.Droid
             base.Warn(message);
             string formattedMessage = $"WARN:\t {message}";
             Log.Debug(
-                tag: "Norvedex.E-App",
+                tag: AppConstants.AppName,
                 msg: formattedMessage);
         }
 
@@ -42,7 +43,7 @@ namespace RalmeRia.Droid
             base.Error(message);
             string formattedMessage = $"ERROR:\t {message}";
             Log.Debug(
-                tag: "Norvedex.E-App",
+                tag: AppConstants.AppName,
                 msg: formattedMessage);
         }
     }

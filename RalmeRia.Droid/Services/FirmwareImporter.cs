@@ -60,7 +60,7 @@ namespace RalmeRia.Droid.Services
 
                 // The file keeps the name it was shared under, so importing the same name again
                 // writes to the same target.
-                await _storageService.WriteObjectToFile(stmFile, "Folder_Firmware", stmFile.FileName);
+                await _storageService.WriteObjectToFile(stmFile, AppConstants.FirmwareFolder, stmFile.FileName);
                 await _dialogService.AlertAsync(string.Format(AppResourceStrings.Firmware_Import_Message_Success, stmFile.FileName), AppResourceStrings.Success);
             }
             catch (Exception ex)
