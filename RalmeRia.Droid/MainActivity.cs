@@ -72,10 +72,10 @@ namespace RalmeRia.Droid
             RunOnUiThread(() => _messageHandler.ShowMessage(unm));
         }
 
-        private void ShowUserDialog(UserDialogMessage udn)
+        private void ShowUserDialog(UserDialogMessage udm)
         {
             _messageHandler.Context = this;
-            RunOnUiThread(() => _messageHandler.ShowCancellableMessage(udn.Title, udn.Body, udn.OkAction, udn.CancelAction));
+            RunOnUiThread(() => _messageHandler.ShowCancellableMessage(udm.Title, udm.Body, udm.OkAction, udm.CancelAction));
         }
 
         public override void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
