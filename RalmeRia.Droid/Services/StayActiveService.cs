@@ -17,7 +17,7 @@ namespace RalmeRia.Droid.Services
             window?.SetFlags(WindowManagerFlags.KeepScreenOn, WindowManagerFlags.KeepScreenOn);
         }
 
-        public void RestoreDefauls()
+        public void RestoreDefaults()
         {
             var window = CrossCurrentActivity.Current?.Activity?.Window;
             window?.ClearFlags(WindowManagerFlags.KeepScreenOn);

@@ -5,11 +5,11 @@ using Xamarin.Essentials;
 namespace RalmeRia.Services
 {
 	/// <summary>
-	/// Keeps the app active during long device work; RestoreDefauls undoes it afterwards.
+	/// Keeps the app active during long device work; RestoreDefaults undoes it afterwards.
 	/// </summary>
 	public interface IStayActiveService
     {
         void KeepAppActive();
-        void RestoreDefauls();
+        void RestoreDefaults();
     }
 }

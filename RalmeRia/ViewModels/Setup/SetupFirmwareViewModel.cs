@@ -150,7 +150,7 @@ namespace RalmeRia.ViewModels.Setup
         private void EndUpdate()
         {
             _update?.Dispose();
-            _stayActiveService.RestoreDefauls();
+            _stayActiveService.RestoreDefaults();
             IsUpdating = false;
         }
     }
