@@ -128,7 +128,7 @@ namespace RalmeRia.Tests
 
             Assert.Equal(("OptiStar 215", "1.02.1", "23"), (app.CurrentPage.Title, overview.SoftwareRevision, overview.CurrentAlarmNumber));
 
-            app.OnMain(() => overview.NavigationItemTapComand.Execute(overview.NavigationItems.Single()));
+            app.OnMain(() => overview.NavigationItemTapCommand.Execute(overview.NavigationItems.Single()));
             app.WaitFor(() => app.CurrentPage is SetupFirmwarePage);
             Assert.Equal("Firmware update", app.CurrentPage.Title);
         }
@@ -166,7 +166,7 @@ namespace RalmeRia.Tests
         private static SetupFirmwareViewModel OpenFirmware(AppHost app)
         {
             var overview = OpenOverview(app, "OptiStar 42");
-            app.OnMain(() => overview.NavigationItemTapComand.Execute(overview.NavigationItems.Single()));
+            app.OnMain(() => overview.NavigationItemTapCommand.Execute(overview.NavigationItems.Single()));
             app.WaitFor(() => app.CurrentPage is SetupFirmwarePage);
             var vm = app.OnMain(() => (SetupFirmwareViewModel)app.CurrentPage.BindingContext);
             app.WaitFor(() => !vm.IsBusy);

@@ -28,12 +28,12 @@ namespace RalmeRia.Pages.LineManagement
             base.OnAppearing();
             // Coming back from the external email app skips the job reset and device reconnect,
             // and clears the flag so the next appearance does both again.
-            if (Vm.ExternalEmailAppOnened)
+            if (Vm.ExternalEmailAppOpened)
             {
-                Vm.ExternalEmailAppOnened = false;
+                Vm.ExternalEmailAppOpened = false;
                 return;
             }
-            Vm.ResetjobDisplay();
+            Vm.ResetJobDisplay();
 
             await Vm.OnAppearingAsync();
         }
@@ -42,7 +42,7 @@ namespace RalmeRia.Pages.LineManagement
         {
             base.OnDisappearing();
             // Devices stay connected while the email app covers the page.
-            if (Vm.ExternalEmailAppOnened) { return; }
+            if (Vm.ExternalEmailAppOpened) { return; }
             await Vm.DisconnectFromAllDevicesAsync();
         }
 

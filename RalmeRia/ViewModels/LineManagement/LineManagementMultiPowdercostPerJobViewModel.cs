@@ -45,7 +45,7 @@ namespace RalmeRia.ViewModels.LineManagement
         private string _totalPowder;
         private string _currency;
         private decimal _powderCostPerGram;
-        private bool _externalEmailAppOnened;
+        private bool _externalEmailAppOpened;
 
         public LineManagementMultiPowdercostPerJobViewModel(ILineManagementPageService lineManagementPageService, INavigationService navigationService, ILogger logger,IStorageService storageService, INativeFileService nativeFileService)
         {
@@ -103,10 +103,10 @@ namespace RalmeRia.ViewModels.LineManagement
             }
         }
 
-        public bool ExternalEmailAppOnened
+        public bool ExternalEmailAppOpened
         {
-            get => _externalEmailAppOnened;
-            set => Set(ref _externalEmailAppOnened, value);
+            get => _externalEmailAppOpened;
+            set => Set(ref _externalEmailAppOpened, value);
         }
 
         private async void StartStop()
@@ -119,7 +119,7 @@ namespace RalmeRia.ViewModels.LineManagement
                     // only the last job.
                     _lineManagementPageService.JobList.Clear();
                     await _lineManagementPageService.StartJob(_gattDevices);
-                    ResetjobDisplay();
+                    ResetJobDisplay();
                     // The flag flips only after StartJob succeeds; if it fails, the catch forces
                     // it to false.
                     JobIsRunning = !JobIsRunning;
@@ -172,7 +172,7 @@ namespace RalmeRia.ViewModels.LineManagement
             }
         }
 
-        public void ResetjobDisplay()
+        public void ResetJobDisplay()
         {
             JobDuration = "-";
             JobPowderAmount = "-";
@@ -190,7 +190,7 @@ namespace RalmeRia.ViewModels.LineManagement
         {
             try
             {
-                ExternalEmailAppOnened = true;
+                ExternalEmailAppOpened = true;
                 var fileName = await CostPerJobCsvHelper.Instance.CreateCsvFile($"Group_{_gattDevices.First().Group}", _lineManagementPageService.JobList);
                 _nativeFileService.OpenFileNative(fileName);
             }

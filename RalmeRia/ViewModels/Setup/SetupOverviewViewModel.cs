@@ -40,14 +40,14 @@ namespace RalmeRia.ViewModels.Setup
             {
                 new NavigationItemViewModel("Firmware update", "Install a firmware file on the OptiStar", "SetupFirmwarePage")
             };
-            NavigationItemTapComand = new RelayCommand<NavigationItemViewModel>(
+            NavigationItemTapCommand = new RelayCommand<NavigationItemViewModel>(
                 item => _navigationService.NavigateTo(item.NavigationIdentifier, _device));
             SendDiagnosticDataCommand = new RelayCommand(SendDiagnosticData, () => !IsBusySendingData);
         }
 
         public List<NavigationItemViewModel> NavigationItems { get; }
 
-        public RelayCommand<NavigationItemViewModel> NavigationItemTapComand { get; }
+        public RelayCommand<NavigationItemViewModel> NavigationItemTapCommand { get; }
 
         public RelayCommand SendDiagnosticDataCommand { get; }
 
