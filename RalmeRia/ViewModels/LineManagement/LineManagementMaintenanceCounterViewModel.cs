@@ -203,7 +203,7 @@ namespace RalmeRia.ViewModels.LineManagement
 
                 var injectorInsertSleeve = 0;
                 var gunElectrodeHolder = 0;
-                var powederHose = 0;
+                var powderHose = 0;
                 var gunNozzle = 0;
 
                 if (norvedexSettings != null)
@@ -212,7 +212,7 @@ namespace RalmeRia.ViewModels.LineManagement
                     // reports that loading failed for all four parts.
                     injectorInsertSleeve = int.Parse(norvedexSettings.InjectorInsertSleeve);
                     gunElectrodeHolder = int.Parse(norvedexSettings.GunElectrodeHolder);
-                    powederHose = int.Parse(norvedexSettings.PowderHose);
+                    powderHose = int.Parse(norvedexSettings.PowderHose);
                     gunNozzle = int.Parse(norvedexSettings.GunNozzle);
                 }
 
@@ -233,7 +233,7 @@ namespace RalmeRia.ViewModels.LineManagement
                 GunElectrodeHolderValue = GunElectrodeHolderNeedsMaintenance ? gunElectrodeHolderValue.Insert(0, "- ") : gunElectrodeHolderValue;
 
 
-                var powderHoseValueSeconds = FromHoursToSeconds(powederHose) - maintenanceCounters.PowderHoseElapsedTime;
+                var powderHoseValueSeconds = FromHoursToSeconds(powderHose) - maintenanceCounters.PowderHoseElapsedTime;
                 PowderHoseNeedsMaintenance = powderHoseValueSeconds <= 0;
                 var powderHoseValue = TimeSpan.FromSeconds(powderHoseValueSeconds).Humanize(3);
                 PowderHoseValue = PowderHoseNeedsMaintenance ? powderHoseValue.Insert(0, "- ") : powderHoseValue;

@@ -30,10 +30,10 @@ namespace RalmeRia.ViewModels.LineManagement
         private readonly ILineManagementPageService _lineManagementPageService;
         private readonly INavigationService _navigationService;
         private readonly ILogger _logger;
-        private IEnumerable<IBleGattDevice> _gattDevies;
+        private IEnumerable<IBleGattDevice> _gattDevices;
         private bool _isBusy;
         private string _percentageProductiveHours;
-        private decimal _tmpPercentageHorus;
+        private decimal _tmpPercentageHours;
         private double _tmpTotalHours;
         private string _totalProductiveHours;
 
@@ -82,7 +82,7 @@ namespace RalmeRia.ViewModels.LineManagement
         {
             // The sequence is copied to an array so that repeated refreshes enumerate it only
             // once. First() throws on an empty group.
-            _gattDevies = devices?.ToArray() ?? throw new ArgumentNullException(nameof(devices));
+            _gattDevices = devices?.ToArray() ?? throw new ArgumentNullException(nameof(devices));
             Title = string.Format(AppResourceStrings.Device_List_Item_Description, devices.First().Group);
         }
 
@@ -99,11 +99,11 @@ namespace RalmeRia.ViewModels.LineManagement
             Items.Clear();
 
             _tmpTotalHours = 0;
-            _tmpPercentageHorus = 0;
+            _tmpPercentageHours = 0;
 
             PercentageProductiveHours = TotalProductiveHours = "-";
 
-            foreach (var device in _gattDevies)
+            foreach (var device in _gattDevices)
             {
                 try
                 {
@@ -128,7 +128,7 @@ namespace RalmeRia.ViewModels.LineManagement
                         _tmpTotalHours += totalHours;
 
                         vm.Percentage = report.GetPercentageHours().ToString();
-                        _tmpPercentageHorus += report.GetPercentageHours();
+                        _tmpPercentageHours += report.GetPercentageHours();
 
                         // Averages are recomputed after each device, so the header updates as the
                         // loop progresses.
@@ -161,7 +161,7 @@ namespace RalmeRia.ViewModels.LineManagement
         /// </summary>
         void UpdateTotals(int deviceCount)
         {
-            PercentageProductiveHours = Math.Round(_tmpPercentageHorus / deviceCount, 1).ToString();
+            PercentageProductiveHours = Math.Round(_tmpPercentageHours / deviceCount, 1).ToString();
             TotalProductiveHours = Math.Round(_tmpTotalHours / deviceCount, 1).ToString();
         }
 

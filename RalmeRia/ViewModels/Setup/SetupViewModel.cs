@@ -35,7 +35,7 @@ namespace RalmeRia.ViewModels.Setup
         private readonly ItemGroup<BleDeviceViewModel> _unpairedDevices =
             new ItemGroup<BleDeviceViewModel>(AppResourceStrings.Setup_Page_Device_Group_Unpaired);
 
-        private readonly IDictionary<RalmeRia.Ble.DeviceGroup, ItemGroup<BleDeviceViewModel>> _pairedDeviceGroupes;
+        private readonly IDictionary<RalmeRia.Ble.DeviceGroup, ItemGroup<BleDeviceViewModel>> _pairedDeviceGroups;
         private readonly SemaphoreSlim _pairingSemaphore = new SemaphoreSlim(1, 1);
 
         public SetupViewModel(INavigationService navigationService,
@@ -50,13 +50,13 @@ namespace RalmeRia.ViewModels.Setup
             SelectDeviceCommand = ReactiveCommand.CreateFromTask<BleDeviceViewModel>(SelectOptiStarAsync);
 
             // Add groups for paired OptiStars
-            _pairedDeviceGroupes = new Dictionary<RalmeRia.Ble.DeviceGroup, ItemGroup<BleDeviceViewModel>>();
+            _pairedDeviceGroups = new Dictionary<RalmeRia.Ble.DeviceGroup, ItemGroup<BleDeviceViewModel>>();
             // One paired group per enum value, so the dictionary lookup in GetItemGroupForOptiStar
             // cannot miss for any defined DeviceGroup.
             foreach (RalmeRia.Ble.DeviceGroup deviceGroup in Enum.GetValues(typeof(RalmeRia.Ble.DeviceGroup)).Cast<RalmeRia.Ble.DeviceGroup>())
             {
                 var title = string.Format(AppResourceStrings.Setup_Page_Device_Group_Paired, deviceGroup);
-                _pairedDeviceGroupes.Add(deviceGroup, new ItemGroup<BleDeviceViewModel>(title));
+                _pairedDeviceGroups.Add(deviceGroup, new ItemGroup<BleDeviceViewModel>(title));
             }
         }
 
@@ -210,8 +210,8 @@ namespace RalmeRia.ViewModels.Setup
                                 return 0;
                             }
 
-                            var xKey = _pairedDeviceGroupes.First(g => g.Value.Equals(x)).Key;
-                            var yKey = _pairedDeviceGroupes.First(g => g.Value.Equals(y)).Key;
+                            var xKey = _pairedDeviceGroups.First(g => g.Value.Equals(x)).Key;
+                            var yKey = _pairedDeviceGroups.First(g => g.Value.Equals(y)).Key;
                             return xKey.CompareTo(yKey);
                         });
             }
@@ -235,7 +235,7 @@ namespace RalmeRia.ViewModels.Setup
             // the next time a group is added.
             OptiStars.Clear();
             _unpairedDevices.Clear();
-            foreach (var group in _pairedDeviceGroupes.Values)
+            foreach (var group in _pairedDeviceGroups.Values)
             {
                 group.Clear();
             }
@@ -244,7 +244,7 @@ namespace RalmeRia.ViewModels.Setup
         private ItemGroup<BleDeviceViewModel> GetItemGroupForOptiStar(BleDeviceViewModel deviceViewModel)
         {
             return deviceViewModel.HasLocalPairingData
-                       ? _pairedDeviceGroupes[deviceViewModel.Group]
+                       ? _pairedDeviceGroups[deviceViewModel.Group]
                        : _unpairedDevices;
         }
 
