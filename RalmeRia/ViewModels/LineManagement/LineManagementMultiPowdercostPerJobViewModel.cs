@@ -191,8 +191,8 @@ namespace RalmeRia.ViewModels.LineManagement
             try
             {
                 ExternalEmailAppOpened = true;
-                var fileName = await CostPerJobCsvHelper.Instance.CreateCsvFile($"Group_{_gattDevices.First().Group}", _lineManagementPageService.JobList);
-                _nativeFileService.OpenFileNative(fileName);
+                var filePath = await CostPerJobCsvHelper.Instance.CreateCsvFile($"Group_{_gattDevices.First().Group}", _lineManagementPageService.JobList);
+                _nativeFileService.OpenFileNative(filePath);
             }
             catch (Exception ex)
             {
