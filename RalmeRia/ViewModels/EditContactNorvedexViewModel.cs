@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using RalmeRia.Common;
 using RalmeRia.Common.Messages;
 using RalmeRia.Messages;
 using RalmeRia.Services.Interfaces;
@@ -40,7 +41,7 @@ namespace RalmeRia.ViewModels
         public async Task InitializeAsync()
         {
             var norvedexContactInformation =
-                await _storageService.ReadObjectFromFile<NorvedexContactInformation>("Folder_Settings", "NorvedexContactFile");
+                await _storageService.ReadObjectFromFile<NorvedexContactInformation>(AppConstants.SettingsFolder, AppConstants.NorvedexContactFilename);
 
             // A missing or unreadable file, returned as null, becomes an empty contact, so the
             // fields show as null.
@@ -60,7 +61,7 @@ namespace RalmeRia.ViewModels
         {
             try
             {
-                await _storageService.WriteObjectToFile<NorvedexContactInformation>(_norvedexContactInformation, "Folder_Settings", "NorvedexContactFile");
+                await _storageService.WriteObjectToFile<NorvedexContactInformation>(_norvedexContactInformation, AppConstants.SettingsFolder, AppConstants.NorvedexContactFilename);
                 Messenger.Default.Send(new UserNotifyMessage("Info", $"Contact information was saved.", true));
                 // Sent only after a successful write, so listeners re-read data that is already
                 // saved.

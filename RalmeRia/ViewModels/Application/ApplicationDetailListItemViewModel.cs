@@ -162,7 +162,7 @@ namespace RalmeRia.ViewModels.Application
                     if (!connected)
                         continue;
 
-                    var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0200-4994-9098-6e9245699fb3"));
+                    var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.CommandValueServiceId));
 
                     // Validate OK! Write value...
                     success = await characteristicHelper.WriteCharacteristicAsync(Guid.Parse(CharacteristicId), value);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
+using RalmeRia.Common;
 using RalmeRia.Common.Extensions;
 using RalmeRia.Common.Services;
 using RalmeRia.Dtos;
@@ -47,7 +48,7 @@ namespace RalmeRia.ViewModels.Application
 
             await device.Connect().ToTask().ConfigureAwait(true);
 
-            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0200-4994-9098-6e9245699fb3"));
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.CommandValueServiceId));
 
             var value = await characteristicHelper.GetCommandValue(CharacteristicId);
 
@@ -73,7 +74,7 @@ namespace RalmeRia.ViewModels.Application
                 return value;
             }
 
-            return UnitString == "Nm³/h" ?
+            return UnitString == AppConstants.NmH ?
                 value :
                 ConversionHelper.Nm3ToScfm(value);
         }
@@ -85,7 +86,7 @@ namespace RalmeRia.ViewModels.Application
                 return CommandValue.Value;
             }
 
-            if (UnitString == "Nm³/h")
+            if (UnitString == AppConstants.NmH)
             {
                 return CommandValue.Value;
             }
@@ -158,7 +159,7 @@ namespace RalmeRia.ViewModels.Application
             }
 
             // For this characteristic, zero (within 1e-05) is accepted even outside Min to Max.
-            if (CharacteristicId == "2f6e3968-0201-4994-9098-6e9245699fb3" && Math.Abs(newValue) < 1e-05)
+            if (CharacteristicId == AppConstants.CommandValueKvId && Math.Abs(newValue) < 1e-05)
             {
                 IsInvalid = false;
                 CommandValue.Value = newValue;

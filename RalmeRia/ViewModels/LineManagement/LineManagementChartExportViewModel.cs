@@ -182,28 +182,28 @@ namespace RalmeRia.ViewModels.LineManagement
 
             ct.ThrowIfCancellationRequested();
             // creating productivity(hourly) chart
-            var productivityHourlyViewmodel = await ChartHelper.GetProductivityChartData("2f6e3968-0a01-4994-9098-6e9245699fb3", _bleGattDevice);
+            var productivityHourlyViewmodel = await ChartHelper.GetProductivityChartData(AppConstants.ProductivityDataHourly, _bleGattDevice);
             var productivityHourlyChart = ChartHelper.CreateChart(AppResourceStrings.Hourly, AppResourceStrings.Hours, AppResourceStrings.Productivity_In_Percent, Color.FromHex("ffffff"), Color.Black, productivityHourlyViewmodel, MinimumChartHeight, false);
             prodStreams.Add("ProdHourly", productivityHourlyChart.GetStream());
 
             ct.ThrowIfCancellationRequested();
 
             // creating productivity(daily) chart
-            var productivityDailyViewmodel = await ChartHelper.GetProductivityChartData("2f6e3968-0a02-4994-9098-6e9245699fb3", _bleGattDevice);
+            var productivityDailyViewmodel = await ChartHelper.GetProductivityChartData(AppConstants.ProductivityDataDaily, _bleGattDevice);
             var productivityDailyChart = ChartHelper.CreateChart(AppResourceStrings.Daily, AppResourceStrings.Days, AppResourceStrings.Productivity_In_Percent, Color.FromHex("ffffff"), Color.Black, productivityDailyViewmodel, MinimumChartHeight, false);
             prodStreams.Add("ProdDaily", productivityDailyChart.GetStream());
 
             ct.ThrowIfCancellationRequested();
 
             // creating productivity(monthly) chart
-            var productivityMonthlyViewmodel = await ChartHelper.GetProductivityChartData("2f6e3968-0a03-4994-9098-6e9245699fb3", _bleGattDevice);
+            var productivityMonthlyViewmodel = await ChartHelper.GetProductivityChartData(AppConstants.ProductivityDataMonthly, _bleGattDevice);
             var productivityMonthlyChart = ChartHelper.CreateChart(AppResourceStrings.Monthly, AppResourceStrings.Months, AppResourceStrings.Productivity_In_Percent, Color.FromHex("ffffff"), Color.Black, productivityMonthlyViewmodel, MinimumChartHeight, false);
             prodStreams.Add("ProdMonthly", productivityMonthlyChart.GetStream());
 
             ct.ThrowIfCancellationRequested();
 
             // creating productivity(annual) chart
-            var productivityAnnualViewmodel = await ChartHelper.GetProductivityChartData("2f6e3968-0a04-4994-9098-6e9245699fb3", _bleGattDevice);
+            var productivityAnnualViewmodel = await ChartHelper.GetProductivityChartData(AppConstants.ProductivityDataAnnual, _bleGattDevice);
             var productivityAnnualChart = ChartHelper.CreateChart(AppResourceStrings.Annual, AppResourceStrings.Years, AppResourceStrings.Productivity_In_Percent, Color.FromHex("ffffff"), Color.Black, productivityAnnualViewmodel, MinimumChartHeight, false);
             prodStreams.Add("ProdAnnual", productivityAnnualChart.GetStream());
 
@@ -215,28 +215,28 @@ namespace RalmeRia.ViewModels.LineManagement
 
             ct.ThrowIfCancellationRequested();
             // creating powder consumption(hourly) chart
-            var bleHourly = await ChartHelper.GetPowderChartData("2f6e3968-0a01-4994-9098-6e9245699fb3", _bleGattDevice);
+            var bleHourly = await ChartHelper.GetPowderChartData(AppConstants.ProductivityDataHourly, _bleGattDevice);
             var powderUsageHourlyChart = ChartHelper.CreateChart(AppResourceStrings.Hourly, AppResourceStrings.Hours, ChartHelper.GetYAxisText(), Color.FromHex("ffffff"), Color.Black, bleHourly, MinimumChartHeight, false);
             powderStreams.Add("PowderHourly", powderUsageHourlyChart.GetStream());
 
             ct.ThrowIfCancellationRequested();
 
             // creating powder consumption(daily) chart
-            var bleDaily = await ChartHelper.GetPowderChartData("2f6e3968-0a02-4994-9098-6e9245699fb3", _bleGattDevice);
+            var bleDaily = await ChartHelper.GetPowderChartData(AppConstants.ProductivityDataDaily, _bleGattDevice);
             var powderUsageDailyChart = ChartHelper.CreateChart(AppResourceStrings.Daily, AppResourceStrings.Days, ChartHelper.GetYAxisText(), Color.FromHex("ffffff"), Color.Black, bleDaily, MinimumChartHeight, false);
             powderStreams.Add("PowderDaily", powderUsageDailyChart.GetStream());
 
             ct.ThrowIfCancellationRequested();
 
             // creating powder consumption(monthly) chart
-            var bleMonthly = await ChartHelper.GetPowderChartData("2f6e3968-0a03-4994-9098-6e9245699fb3", _bleGattDevice);
+            var bleMonthly = await ChartHelper.GetPowderChartData(AppConstants.ProductivityDataMonthly, _bleGattDevice);
             var powderUsageMonthlyChart = ChartHelper.CreateChart(AppResourceStrings.Monthly, AppResourceStrings.Months, ChartHelper.GetYAxisText(), Color.FromHex("ffffff"), Color.Black, bleMonthly, MinimumChartHeight, false);
             powderStreams.Add("PowderMonthly", powderUsageMonthlyChart.GetStream());
 
             ct.ThrowIfCancellationRequested();
 
             // creating powder consumption(annual) chart
-            var bleAnnual = await ChartHelper.GetPowderChartData("2f6e3968-0a04-4994-9098-6e9245699fb3", _bleGattDevice);
+            var bleAnnual = await ChartHelper.GetPowderChartData(AppConstants.ProductivityDataAnnual, _bleGattDevice);
             var powderUsageAnnualChart = ChartHelper.CreateChart(AppResourceStrings.Annual, AppResourceStrings.Years, ChartHelper.GetYAxisText(), Color.FromHex("ffffff"), Color.Black, bleAnnual, MinimumChartHeight, false);
             powderStreams.Add("PowderAnnual", powderUsageAnnualChart.GetStream());
             return powderStreams;

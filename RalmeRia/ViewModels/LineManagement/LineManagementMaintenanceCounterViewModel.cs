@@ -199,7 +199,7 @@ namespace RalmeRia.ViewModels.LineManagement
                 var maintenanceCounters = await _lineManagementPageService.GetMaintenanceCounters(_gattDevice);
                 // Without a settings file all intervals stay 0, so every part whose elapsed time
                 // is above zero shows as due.
-                var norvedexSettings = await _storageService.ReadObjectFromFile<NorvedexSettings>("Folder_Settings", "NorvedexSettingsFile");
+                var norvedexSettings = await _storageService.ReadObjectFromFile<NorvedexSettings>(AppConstants.SettingsFolder, AppConstants.SettingsFilename);
 
                 var injectorInsertSleeve = 0;
                 var gunElectrodeHolder = 0;

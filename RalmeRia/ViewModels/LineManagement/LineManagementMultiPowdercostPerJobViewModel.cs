@@ -206,11 +206,11 @@ namespace RalmeRia.ViewModels.LineManagement
             try
             {
                 IsBusy = true;
-                var norvedexSettings = await _storageService.ReadObjectFromFile<NorvedexSettings>("Folder_Settings", "NorvedexSettingsFile");
+                var norvedexSettings = await _storageService.ReadObjectFromFile<NorvedexSettings>(AppConstants.SettingsFolder, AppConstants.SettingsFilename);
                 // Without a settings file the defaults are 10 per kilogram in CHF. decimal.Parse
                 // uses the current culture and throws on an empty value.
-                var costPerKilogram = norvedexSettings == null ? 10 : decimal.Parse(norvedexSettings.PowderCostPerKilogram);
-                _currency = norvedexSettings == null ? "CHF" : norvedexSettings.Currency;
+                var costPerKilogram = norvedexSettings == null ? AppConstants.PowdercostPerKilogram : decimal.Parse(norvedexSettings.PowderCostPerKilogram);
+                _currency = norvedexSettings == null ? AppConstants.Currency : norvedexSettings.Currency;
                 long totalCoatingTime = 0;
                 var totalPowder = 0f;
 

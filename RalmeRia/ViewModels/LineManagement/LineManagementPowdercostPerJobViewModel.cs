@@ -241,12 +241,12 @@ namespace RalmeRia.ViewModels.LineManagement
             try
             {
                 var norvedexSettings =
-                    await _storageService.ReadObjectFromFile<NorvedexSettings>("Folder_Settings", "NorvedexSettingsFile");
+                    await _storageService.ReadObjectFromFile<NorvedexSettings>(AppConstants.SettingsFolder, AppConstants.SettingsFilename);
 
                 // Without saved settings the cost defaults to 10 per kilogram in CHF; a saved
                 // value that does not parse throws and goes to the catch.
-                var costPerKilogram = norvedexSettings == null ? 10 : decimal.Parse(norvedexSettings.PowderCostPerKilogram);
-                _currency = norvedexSettings == null ? "CHF" : norvedexSettings.Currency;
+                var costPerKilogram = norvedexSettings == null ? AppConstants.PowdercostPerKilogram : decimal.Parse(norvedexSettings.PowderCostPerKilogram);
+                _currency = norvedexSettings == null ? AppConstants.Currency : norvedexSettings.Currency;
 
                 await _gattDevice.Connect().ToTask();
 
