@@ -62,14 +62,14 @@ namespace RalmeRia.ViewModels
             try
             {
                 await _storageService.WriteObjectToFile<NorvedexContactInformation>(_norvedexContactInformation, AppConstants.SettingsFolder, AppConstants.NorvedexContactFilename);
-                Messenger.Default.Send(new UserNotifyMessage("Info", $"Contact information was saved.", true));
+                Messenger.Default.Send(new UserNotifyMessage("Info", "Contact information was saved.", true));
                 // Sent only after a successful write, so listeners re-read data that is already
                 // saved.
                 Messenger.Default.Send(new NorvedexContactChangedMessage());
             }
             catch (Exception)
             {
-                Messenger.Default.Send(new UserNotifyMessage("Warning", $"Failed to save contact information.", true));
+                Messenger.Default.Send(new UserNotifyMessage("Warning", "Failed to save contact information.", true));
             }
         }
 

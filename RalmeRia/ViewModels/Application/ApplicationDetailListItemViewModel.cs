@@ -211,8 +211,8 @@ namespace RalmeRia.ViewModels.Application
                     sb.AppendLine($"{LabelText} update failed or is out of setting range for OptiStar:{Environment.NewLine}{string.Join(",", failList)}");
                 }
 
-                _logger.Debug($"### FINISHED WRITING TO MULTIPLE OPTISTARS ###");
-                Messenger.Default.Send(new UserNotifyMessage($"Info", sb.ToString(), false));
+                _logger.Debug("### FINISHED WRITING TO MULTIPLE OPTISTARS ###");
+                Messenger.Default.Send(new UserNotifyMessage("Info", sb.ToString(), false));
                 OnValueSaved.Invoke(this, EventArgs.Empty);
             });
         }

@@ -97,7 +97,7 @@ namespace RalmeRia.ViewModels.LineManagement
 
                 // Cast to int truncates fractional seconds; 9000 seconds becomes 2.5 hours.
                 var timeInHours = TimeSpan.FromSeconds((int)productivityDataStruct.ActiveTime).TotalHours;
-                CoatingTimeHours = string.Format($"{Math.Round(timeInHours, 1)}");
+                CoatingTimeHours = $"{Math.Round(timeInHours, 1)}";
                 CoatingTimePercent = productivityDataStruct.GetPercentageHours().ToString();
                 IsBusy = false;
             }

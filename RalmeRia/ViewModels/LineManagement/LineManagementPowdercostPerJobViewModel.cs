@@ -183,7 +183,7 @@ namespace RalmeRia.ViewModels.LineManagement
                     var jobPowder = job.GetJobPowder();
 
                     JobDuration = UnitHelper.SecondsToReadableTimeString(job.GetJobTime());
-                    JobPowderAmount = string.Format($"{UnitHelper.GramToReadableString(jobPowder)}");
+                    JobPowderAmount = $"{UnitHelper.GramToReadableString(jobPowder)}";
                     // Price uses the per-gram cost set by the last OnAppearingAsync; 500 g at 0.01
                     // per gram gives 5.0.
                     JobCost = string.Format($"{UnitHelper.NumberToReadableCurrencyString(Math.Round(jobPowder * _powderCostPerGram, 1), _currency)}");
@@ -257,7 +257,7 @@ namespace RalmeRia.ViewModels.LineManagement
                 // Per-kilogram divided by 1000 gives per gram; 10 per kilogram is 0.01 per gram.
                 _powderCostPerGram       = (costPerKilogram / 1000);
                 TotalCoatingTime = UnitHelper.SecondsToReadableTimeString((int)coatingTime);
-                TotalPowder = string.Format($"{UnitHelper.GramToReadableString((int)powderUsed)}");
+                TotalPowder = $"{UnitHelper.GramToReadableString((int)powderUsed)}";
                 TotalCost = string.Format($"{UnitHelper.NumberToReadableCurrencyString(Math.Round((decimal)powderUsed * _powderCostPerGram, 1), _currency)}");
             }
             catch (Exception ex)

@@ -28,7 +28,7 @@ namespace RalmeRia.ViewModels.LineManagement
                 else
                 {
                     // Single throws unless the non-group item holds exactly one device.
-                    _navigationService.NavigateTo($"LineManagementOptiStarOverviewPage", x.Devices.Single());
+                    _navigationService.NavigateTo("LineManagementOptiStarOverviewPage", x.Devices.Single());
                 }
             });
         }
