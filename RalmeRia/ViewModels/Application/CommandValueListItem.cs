@@ -144,18 +144,16 @@ namespace RalmeRia.ViewModels.Application
 
         protected override string InterceptValue(string valueToIntercept)
         {
-            var res = valueToIntercept;
-
             if (!IsInitialized)
             {
-                return res;
+                return valueToIntercept;
             }
 
             IsInvalid = !float.TryParse(valueToIntercept, out var newValue);
 
             if (IsInvalid)
             {
-                return res;
+                return valueToIntercept;
             }
 
             // For this characteristic, zero (within 1e-05) is accepted even outside Min to Max.
@@ -163,7 +161,7 @@ namespace RalmeRia.ViewModels.Application
             {
                 IsInvalid = false;
                 CommandValue.Value = newValue;
-                return res;
+                return valueToIntercept;
             }
 
             if (newValue < _min || newValue > _max)
@@ -177,7 +175,7 @@ namespace RalmeRia.ViewModels.Application
             IsInvalid = false;
             CommandValue.Value = newValue;
 
-            return res;
+            return valueToIntercept;
         }
     }
 }

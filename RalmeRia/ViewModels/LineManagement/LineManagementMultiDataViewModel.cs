@@ -5,7 +5,6 @@ using RalmeRia.Common;
 using RalmeRia.Common.Messages;
 using RalmeRia.Dtos;
 using RalmeRia.Services;
-using RalmeRia.ViewModels.DeviceList;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -109,7 +108,6 @@ namespace RalmeRia.ViewModels.LineManagement
                 {
                     // The report read connects, so an unreachable unit still gets its row and a notice.
                     var vm = new MultiListItemViewModel(device);
-                    var item = new DeviceListItem(device);
 
                     try
                     {
@@ -119,11 +117,9 @@ namespace RalmeRia.ViewModels.LineManagement
                         var report = await _lineManagementPageService.GetProductivityLifetimeReport(device);
 
                         // ActiveTime is in seconds. Example: 36,000 s is shown as "10".
-                        var hoursTimeSpan = (int)report.ActiveTime;
-                        var totalHours = TimeSpan.FromSeconds(hoursTimeSpan).TotalHours;
-                        var totalhoursFormat = $"{Math.Round(totalHours, 1)}";
+                        var totalHours = TimeSpan.FromSeconds((int)report.ActiveTime).TotalHours;
 
-                        vm.Hours = totalhoursFormat;
+                        vm.Hours = $"{Math.Round(totalHours, 1)}";
 
                         _tmpTotalHours += totalHours;
 
