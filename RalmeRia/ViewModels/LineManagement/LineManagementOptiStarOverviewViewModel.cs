@@ -95,7 +95,7 @@ namespace RalmeRia.ViewModels.LineManagement
 
                 var productivityDataStruct = await _lineManagementPageService.GetProductivityLifetimeReport(_gattDevice);
 
-                // Cast to int truncates fractional seconds; 9000 seconds becomes 2.5 hours.
+                // ActiveTime counts whole seconds; 9000 seconds becomes 2.5 hours.
                 var timeInHours = TimeSpan.FromSeconds((int)productivityDataStruct.ActiveTime).TotalHours;
                 CoatingTimeHours = $"{Math.Round(timeInHours, 1)}";
                 CoatingTimePercent = productivityDataStruct.GetPercentageHours().ToString();
