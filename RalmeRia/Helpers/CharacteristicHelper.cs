@@ -22,9 +22,9 @@ namespace RalmeRia.Helpers
         private readonly Guid _serviceId;
         private readonly ILogger _logger;
 
-        public CharacteristicHelper(IBleGattDevice gattGattDevice, Guid serviceId)
+        public CharacteristicHelper(IBleGattDevice gattDevice, Guid serviceId)
         {
-            _gattDevice = gattGattDevice;
+            _gattDevice = gattDevice;
             _serviceId = serviceId;
             _logger = SimpleIoc.Default.GetInstance<ILogger>();
         }
@@ -140,9 +140,9 @@ namespace RalmeRia.Helpers
             return new CommandValueStruct(bytes);
         }
 
-        public async Task<SetupParameterStruct> GetSetupParameter(string setupParametersetupParameterId)
+        public async Task<SetupParameterStruct> GetSetupParameter(string setupParameterId)
         {
-            var bytes = await ReadCharacteristicValueAsync(Guid.Parse(setupParametersetupParameterId));
+            var bytes = await ReadCharacteristicValueAsync(Guid.Parse(setupParameterId));
             return new SetupParameterStruct(bytes);
         }
 

@@ -130,9 +130,9 @@ namespace RalmeRia.Helpers
             return chartData;
         }
 
-        private static async Task<List<ProductivityDataStruct>> GetProdData(string characteristicId, IBleGattDevice deviceListItem)
+        private static async Task<List<ProductivityDataStruct>> GetProdData(string characteristicId, IBleGattDevice gattDevice)
         {
-            var prodData = await SimpleIoc.Default.GetInstance<ILineManagementPageService>().GetProductivityReport(deviceListItem, characteristicId);
+            var prodData = await SimpleIoc.Default.GetInstance<ILineManagementPageService>().GetProductivityReport(gattDevice, characteristicId);
             return prodData;
         }
 

@@ -29,7 +29,7 @@ namespace RalmeRia.Pages.LineManagement
             await Vm.OnAppearingAsync();
         }
 
-        async void Button_OnClicked(object sender, EventArgs e)
+        async void StartStopButton_OnClicked(object sender, EventArgs e)
         {
             await StartStopButton.ScaleTo(1.2, 50);
             await StartStopButton.ScaleTo(1, 50);

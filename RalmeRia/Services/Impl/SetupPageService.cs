@@ -26,13 +26,13 @@ namespace RalmeRia.Services.Impl
         /// <summary>
         /// Created with one slot (1, 1), but this class never waits on it or releases it.
         /// </summary>
-        private readonly SemaphoreSlim _semaphoneSlim;
+        private readonly SemaphoreSlim _semaphoreSlim;
 
         public SetupPageService(IBleService bleService, ILogger logger)
         {
             _bleService = bleService;
             _logger = logger;
-            _semaphoneSlim = new SemaphoreSlim(1, 1);
+            _semaphoreSlim = new SemaphoreSlim(1, 1);
         }
 
         /// <summary>
@@ -64,24 +64,24 @@ namespace RalmeRia.Services.Impl
             // 0000180a is the standard Bluetooth SIG Device Information service in its 128-bit
             // base UUID form.
             var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("0000180a-0000-1000-8000-00805f9b34fb"));
-            string title = await characteristicHelper.GetSoftwareRevision();
+            string revision = await characteristicHelper.GetSoftwareRevision();
             // Padding NUL bytes from the fixed-length characteristic are removed, so "1.2\0\0"
             // becomes "1.2".
-            return title.TrimEnd('\0');
+            return revision.TrimEnd('\0');
         }
 
         public async Task<string> GetHardwareRevision(IBleGattDevice device)
         {
             var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("0000180a-0000-1000-8000-00805f9b34fb"));
-            var title = await characteristicHelper.GetHardwareRevision();
-            return title.TrimEnd('\0');
+            var revision = await characteristicHelper.GetHardwareRevision();
+            return revision.TrimEnd('\0');
         }
 
         public async Task<string> GetSerialNumber(IBleGattDevice device)
         {
             var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("0000180a-0000-1000-8000-00805f9b34fb"));
-            var title = await characteristicHelper.GetSerialNumber();
-            return title.TrimEnd('\0');
+            var serialNumber = await characteristicHelper.GetSerialNumber();
+            return serialNumber.TrimEnd('\0');
         }
 
 		/// <summary>
