@@ -20,12 +20,12 @@ namespace RalmeRia.Dtos
                     $"Unexpeted array size of {data.Length} for struct LifetimeProductivityData");
             }
 
-            AccPowerAmount = BitConverter.ToSingle(data, 0);
+            AccPowderAmount = BitConverter.ToSingle(data, 0);
             ActiveTime = BitConverter.ToUInt32(data, 4);
             PowerOnTime = BitConverter.ToUInt32(data, 8);
         }
 
-        public float AccPowerAmount { get; set; }
+        public float AccPowderAmount { get; set; }
         public uint ActiveTime { get; set; }
         public uint PowerOnTime { get; set; }
 

@@ -95,7 +95,7 @@ namespace RalmeRia.Services.Impl
                     var productivityLifetimeReport = await GetProductivityLifetimeReport(gattDevice);
                     // Each call appends, so starting the same device twice leaves two jobs and
                     // EndJob ends the newest.
-                    JobList.Add(new Job(gattDevice, productivityLifetimeReport.ActiveTime, productivityLifetimeReport.AccPowerAmount));
+                    JobList.Add(new Job(gattDevice, productivityLifetimeReport.ActiveTime, productivityLifetimeReport.AccPowderAmount));
                 }
                 finally
                 {
@@ -119,7 +119,7 @@ namespace RalmeRia.Services.Impl
                     var job = JobList.LastOrDefault(x => x.GattDevice == gattDevice);
                     if (job != null)
                     {
-                        job.EndJob(productivityLifetimeReport.ActiveTime, productivityLifetimeReport.AccPowerAmount);
+                        job.EndJob(productivityLifetimeReport.ActiveTime, productivityLifetimeReport.AccPowderAmount);
                     }
                 }
                 finally

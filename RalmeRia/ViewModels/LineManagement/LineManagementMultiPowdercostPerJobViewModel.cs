@@ -219,7 +219,7 @@ namespace RalmeRia.ViewModels.LineManagement
                     await gattDevice.Connect();
                     var report = await _lineManagementPageService.GetProductivityLifetimeReport(gattDevice);
                     totalCoatingTime += report.ActiveTime;
-                    totalPowder += report.AccPowerAmount;
+                    totalPowder += report.AccPowderAmount;
                     gattDevice.Disconnect();
                 }
 

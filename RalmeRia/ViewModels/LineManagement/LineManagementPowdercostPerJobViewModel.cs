@@ -253,7 +253,7 @@ namespace RalmeRia.ViewModels.LineManagement
                 var productivityDataStruct = await _lineManagementPageService.GetProductivityLifetimeReport(_gattDevice);
 
                 var coatingTime          = productivityDataStruct.ActiveTime;
-                var powderUsed           = productivityDataStruct.AccPowerAmount;
+                var powderUsed           = productivityDataStruct.AccPowderAmount;
                 // Per-kilogram divided by 1000 gives per gram; 10 per kilogram is 0.01 per gram.
                 _powderCostPerGram       = (costPerKilogram / 1000);
                 TotalCoatingTime = UnitHelper.SecondsToReadableTimeString((int)coatingTime);
