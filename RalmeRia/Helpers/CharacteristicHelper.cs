@@ -102,7 +102,7 @@ namespace RalmeRia.Helpers
 
         public async Task<AlarmReportStruct> GetAlarmReportingData()
         {
-            var bytes = await ReadCharacteristicValueAsync(Guid.Parse("2f6e3968-0602-4994-9098-6e9245699fb3"));
+            var bytes = await ReadCharacteristicValueAsync(Guid.Parse(AppConstants.AlarmReportingPendingNextUnconfirmedAlarm));
             return new AlarmReportStruct(bytes);
         }
 
@@ -112,25 +112,25 @@ namespace RalmeRia.Helpers
         /// </summary>
         public async Task<string> GetSoftwareRevision()
         {
-            var bytes = await ReadCharacteristicValueAsync(Guid.Parse("00002A28-0000-1000-8000-00805f9b34fb"));
+            var bytes = await ReadCharacteristicValueAsync(Guid.Parse(AppConstants.DeviceInformationSoftwareRevision));
             return System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length);
         }
 
         public async Task<string> GetHardwareRevision()
         {
-            var bytes = await ReadCharacteristicValueAsync(Guid.Parse("00002A27-0000-1000-8000-00805f9b34fb"));
+            var bytes = await ReadCharacteristicValueAsync(Guid.Parse(AppConstants.DeviceInformationHardwareRevision));
             return System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length);
         }
 
         public async Task<string> GetSerialNumber()
         {
-            var bytes = await ReadCharacteristicValueAsync(Guid.Parse("00002A25-0000-1000-8000-00805f9b34fb"));
+            var bytes = await ReadCharacteristicValueAsync(Guid.Parse(AppConstants.DeviceInformationSerialNumber));
             return System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length);
         }
 
         public async Task<MaintenanceCountersStruct> GetMaintenanceCounters()
         {
-            var bytes = await ReadCharacteristicValueAsync(Guid.Parse("2f6e3968-0706-4994-9098-6e9245699fb3"));
+            var bytes = await ReadCharacteristicValueAsync(Guid.Parse(AppConstants.WearPartMaintenanceCounters));
             return new MaintenanceCountersStruct(bytes);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using RalmeRia.Ble.Interfaces;
+using RalmeRia.Common;
 using RalmeRia.Helpers;
 using RalmeRia.Properties;
 using RalmeRia.ViewModels.LineManagement;
@@ -25,10 +26,10 @@ namespace RalmeRia.Pages.LineManagement
 
             // The four characteristic IDs differ only in the 0a01 to 0a04 group, and each one
             // picks the data set for one view.
-            var hourlyToolbarItem = CreateToolbarItem(AppResourceStrings.Hourly, "2f6e3968-0a01-4994-9098-6e9245699fb3", AppResourceStrings.Hours, 0);
-            var dailyToolbarItem = CreateToolbarItem(AppResourceStrings.Daily, "2f6e3968-0a02-4994-9098-6e9245699fb3", AppResourceStrings.Days, 1);
-            var monthlyToolbarItem = CreateToolbarItem(AppResourceStrings.Monthly, "2f6e3968-0a03-4994-9098-6e9245699fb3", AppResourceStrings.Months, 2);
-            var yearlyToolbarItem = CreateToolbarItem(AppResourceStrings.Annual, "2f6e3968-0a04-4994-9098-6e9245699fb3", AppResourceStrings.Years, 3);
+            var hourlyToolbarItem = CreateToolbarItem(AppResourceStrings.Hourly, AppConstants.ProductivityDataHourly, AppResourceStrings.Hours, 0);
+            var dailyToolbarItem = CreateToolbarItem(AppResourceStrings.Daily, AppConstants.ProductivityDataDaily, AppResourceStrings.Days, 1);
+            var monthlyToolbarItem = CreateToolbarItem(AppResourceStrings.Monthly, AppConstants.ProductivityDataMonthly, AppResourceStrings.Months, 2);
+            var yearlyToolbarItem = CreateToolbarItem(AppResourceStrings.Annual, AppConstants.ProductivityDataAnnual, AppResourceStrings.Years, 3);
 
             ToolbarItems.Add(hourlyToolbarItem);
             ToolbarItems.Add(dailyToolbarItem);
@@ -62,7 +63,7 @@ namespace RalmeRia.Pages.LineManagement
 
             // This repeats the hourly toolbar item's ID and labels, so the view shown on opening
             // matches tapping Hourly; keep the two in step.
-            var chartData = await ChartHelper.GetPowderChartData("2f6e3968-0a01-4994-9098-6e9245699fb3", _gattDevice);
+            var chartData = await ChartHelper.GetPowderChartData(AppConstants.ProductivityDataHourly, _gattDevice);
             var chart = ChartHelper.CreateChart(AppResourceStrings.Hourly, AppResourceStrings.Hours, ChartHelper.GetYAxisText(),
                 Color.FromHex("333333"), Color.White, chartData, double.MinValue, true);
             Content = chart;

@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 using RalmeRia.ViewModels.LineManagement;
 using RalmeRia.Helpers;
 using RalmeRia.Ble.Interfaces;
+using RalmeRia.Common;
 using RalmeRia.Dtos;
 
 namespace RalmeRia.Pages.LineManagement
@@ -27,10 +28,10 @@ namespace RalmeRia.Pages.LineManagement
 
             // The four IDs differ only in the fourth group, 0a01 to 0a04; the last argument is the
             // item's priority, 0 to 3.
-            var toolbarItemHourly = CreateToolbarItem(Properties.AppResourceStrings.Hourly, "2f6e3968-0a01-4994-9098-6e9245699fb3", Properties.AppResourceStrings.Hours, 0);
-            var toolbarItemDaily = CreateToolbarItem(Properties.AppResourceStrings.Daily, "2f6e3968-0a02-4994-9098-6e9245699fb3", Properties.AppResourceStrings.Days, 1);
-            var toolbarItemMonthly = CreateToolbarItem(Properties.AppResourceStrings.Monthly, "2f6e3968-0a03-4994-9098-6e9245699fb3", Properties.AppResourceStrings.Months, 2);
-            var toolbarItemAnnual = CreateToolbarItem(Properties.AppResourceStrings.Annual, "2f6e3968-0a04-4994-9098-6e9245699fb3", Properties.AppResourceStrings.Years, 3);
+            var toolbarItemHourly = CreateToolbarItem(Properties.AppResourceStrings.Hourly, AppConstants.ProductivityDataHourly, Properties.AppResourceStrings.Hours, 0);
+            var toolbarItemDaily = CreateToolbarItem(Properties.AppResourceStrings.Daily, AppConstants.ProductivityDataDaily, Properties.AppResourceStrings.Days, 1);
+            var toolbarItemMonthly = CreateToolbarItem(Properties.AppResourceStrings.Monthly, AppConstants.ProductivityDataMonthly, Properties.AppResourceStrings.Months, 2);
+            var toolbarItemAnnual = CreateToolbarItem(Properties.AppResourceStrings.Annual, AppConstants.ProductivityDataAnnual, Properties.AppResourceStrings.Years, 3);
 
             ToolbarItems.Add(toolbarItemHourly);
             ToolbarItems.Add(toolbarItemDaily);
@@ -70,7 +71,7 @@ namespace RalmeRia.Pages.LineManagement
             var yAxisText = Properties.AppResourceStrings.Productivity_In_Percent;
             // Must match the hourly toolbar ID; every appearance reloads the hourly chart,
             // replacing any daily, monthly or annual view.
-            var chartData = await ChartHelper.GetProductivityChartData("2f6e3968-0a01-4994-9098-6e9245699fb3", _gattDevice);
+            var chartData = await ChartHelper.GetProductivityChartData(AppConstants.ProductivityDataHourly, _gattDevice);
             var chart = ChartHelper.CreateChart(Properties.AppResourceStrings.Hourly, Properties.AppResourceStrings.Hours, yAxisText, Color.FromHex("333333"), Color.White, chartData, double.MinValue, true);
 
             Content = chart;

@@ -44,24 +44,24 @@ namespace RalmeRia.Services.Impl
 
             // Productivity and lifetime reads use one service GUID; maintenance reads and resets
             // use another.
-            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0a00-4994-9098-6e9245699fb3"));
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.ProductivityDataServiceId));
             return await characteristicHelper.GetProductivityDataCollection(characteristicId);
         }
 
         public async Task<LifetimeProductivityDataStruct> GetProductivityLifetimeReport(IBleGattDevice gattDevice)
         {
             await gattDevice.Connect().ToTask();
-            var characteristicHelper = new CharacteristicHelper(gattDevice, Guid.Parse("2f6e3968-0a00-4994-9098-6e9245699fb3"));
+            var characteristicHelper = new CharacteristicHelper(gattDevice, Guid.Parse(AppConstants.ProductivityDataServiceId));
 
             // Lifetime data comes from a fixed characteristic under the productivity service,
             // unlike GetProductivityReport which takes the characteristic from the caller.
-            return await characteristicHelper.GetLifetimeProductivityData("2f6e3968-0a05-4994-9098-6e9245699fb3");
+            return await characteristicHelper.GetLifetimeProductivityData(AppConstants.ProductivityDataDeviceLifetime);
         }
 
         public async Task<MaintenanceCountersStruct> GetMaintenanceCounters(IBleGattDevice gattDevice)
         {
             await gattDevice.Connect().ToTask();
-            var characteristicHelper = new CharacteristicHelper(gattDevice, Guid.Parse("2f6e3968-0700-4994-9098-6e9245699fb3"));
+            var characteristicHelper = new CharacteristicHelper(gattDevice, Guid.Parse(AppConstants.DiagnosticsDataServiceId));
 
             return await characteristicHelper.GetMaintenanceCounters();
         }
@@ -77,11 +77,11 @@ namespace RalmeRia.Services.Impl
                 return false;
             }
 
-            var characteristicHelper = new CharacteristicHelper(gattDevice, Guid.Parse("2f6e3968-0700-4994-9098-6e9245699fb3"));
+            var characteristicHelper = new CharacteristicHelper(gattDevice, Guid.Parse(AppConstants.DiagnosticsDataServiceId));
 
             // The whole counter struct is serialized and written, so the values in mcs become the
             // device's counters.
-            return await characteristicHelper.WriteCharacteristicAsync(Guid.Parse("2f6e3968-0706-4994-9098-6e9245699fb3"), mcs.ToByteArray());
+            return await characteristicHelper.WriteCharacteristicAsync(Guid.Parse(AppConstants.WearPartMaintenanceCounters), mcs.ToByteArray());
         }
 
         public async Task StartJob(IEnumerable<IBleGattDevice> gattDevices)

@@ -63,7 +63,7 @@ namespace RalmeRia.Services.Impl
         {
             // 0000180a is the standard Bluetooth SIG Device Information service in its 128-bit
             // base UUID form.
-            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("0000180a-0000-1000-8000-00805f9b34fb"));
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.DeviceInformationServiceId));
             string revision = await characteristicHelper.GetSoftwareRevision();
             // Padding NUL bytes from the fixed-length characteristic are removed, so "1.2\0\0"
             // becomes "1.2".
@@ -72,14 +72,14 @@ namespace RalmeRia.Services.Impl
 
         public async Task<string> GetHardwareRevision(IBleGattDevice device)
         {
-            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("0000180a-0000-1000-8000-00805f9b34fb"));
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.DeviceInformationServiceId));
             var revision = await characteristicHelper.GetHardwareRevision();
             return revision.TrimEnd('\0');
         }
 
         public async Task<string> GetSerialNumber(IBleGattDevice device)
         {
-            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("0000180a-0000-1000-8000-00805f9b34fb"));
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.DeviceInformationServiceId));
             var serialNumber = await characteristicHelper.GetSerialNumber();
             return serialNumber.TrimEnd('\0');
         }
@@ -90,21 +90,21 @@ namespace RalmeRia.Services.Impl
 		/// </summary>
 		public async Task<uint> GetOperatingTime(IBleGattDevice device)
         {
-            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0a00-4994-9098-6e9245699fb3"));
-			var result = await characteristicHelper.GetLifetimeProductivityData("2f6e3968-0a05-4994-9098-6e9245699fb3");
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.ProductivityDataServiceId));
+			var result = await characteristicHelper.GetLifetimeProductivityData(AppConstants.ProductivityDataDeviceLifetime);
             return result.PowerOnTime;
         }
 
         public async Task<uint> GetTriggerTime(IBleGattDevice device)
         {
-            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0a00-4994-9098-6e9245699fb3"));
-			var result = await characteristicHelper.GetLifetimeProductivityData("2f6e3968-0a05-4994-9098-6e9245699fb3");
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.ProductivityDataServiceId));
+			var result = await characteristicHelper.GetLifetimeProductivityData(AppConstants.ProductivityDataDeviceLifetime);
 			return result.ActiveTime;
         }
 
 		public async Task<AlarmReportStruct> GetAlarmReport(IBleGattDevice device)
 		{
-            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0600-4994-9098-6e9245699fb3"));
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.AlarmReportingServiceId));
             var result = await characteristicHelper.GetAlarmReportingData();
 			return result;
 		}
@@ -115,19 +115,19 @@ namespace RalmeRia.Services.Impl
 		/// </summary>
 		public async Task<List<SetupParameterStruct>> GetSetupParameter(IBleGattDevice device)
 		{
-            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0300-4994-9098-6e9245699fb3"));
-			var currentLimitHardware = await characteristicHelper.GetSetupParameter("2f6e3968-0301-4994-9098-6e9245699fb3");
-			var currentLimitSoftware = await characteristicHelper.GetSetupParameter("2f6e3968-0302-4994-9098-6e9245699fb3");
-			var voltageLowerLimitSoftware = await characteristicHelper.GetSetupParameter("2f6e3968-0303-4994-9098-6e9245699fb3");
-			var voltageUpperLimitSoftware = await characteristicHelper.GetSetupParameter("2f6e3968-0304-4994-9098-6e9245699fb3");
-			var cutOffCurrent = await characteristicHelper.GetSetupParameter("2f6e3968-0305-4994-9098-6e9245699fb3");
-			var controllerState = await characteristicHelper.GetSetupParameter("2f6e3968-0306-4994-9098-6e9245699fb3");
-			var wakeupRadioSource = await characteristicHelper.GetSetupParameter("2f6e3968-0307-4994-9098-6e9245699fb3");
-			var beaconInterval = await characteristicHelper.GetSetupParameter("2f6e3968-0308-4994-9098-6e9245699fb3");
-			var accelerationToleranceHardware = await characteristicHelper.GetSetupParameter("2f6e3968-0309-4994-9098-6e9245699fb3");
-			var timeoutAdvertising = await characteristicHelper.GetSetupParameter("2f6e3968-030a-4994-9098-6e9245699fb3");
-			var timeoutConnection = await characteristicHelper.GetSetupParameter("2f6e3968-030b-4994-9098-6e9245699fb3");
-			var bleTxPower = await characteristicHelper.GetSetupParameter("2f6e3968-030c-4994-9098-6e9245699fb3");
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.SetupParameterServiceId));
+			var currentLimitHardware = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP0);
+			var currentLimitSoftware = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP1);
+			var voltageLowerLimitSoftware = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP2);
+			var voltageUpperLimitSoftware = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP3);
+			var cutOffCurrent = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP4);
+			var controllerState = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP5);
+			var wakeupRadioSource = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP6);
+			var beaconInterval = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP7);
+			var accelerationToleranceHardware = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP8);
+			var timeoutAdvertising = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP9);
+			var timeoutConnection = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP10);
+			var bleTxPower = await characteristicHelper.GetSetupParameter(AppConstants.SetupParameterP11);
 
 			// The list order follows the 0301 to 030c characteristic order. Callers that pick
 			// entries by position rely on it.
@@ -154,17 +154,17 @@ namespace RalmeRia.Services.Impl
 		/// </summary>
 		public async Task<List<CommandValueStruct>> GetConfigurationParameter(IBleGattDevice device)
 		{
-            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse("2f6e3968-0400-4994-9098-6e9245699fb3"));
-			var currentLimitHardware = await characteristicHelper.GetConfigParameter("2f6e3968-0401-4994-9098-6e9245699fb3");
-			var currentLimitSoftware = await characteristicHelper.GetConfigParameter("2f6e3968-0402-4994-9098-6e9245699fb3");
-			var currentMeasurementTimeout = await characteristicHelper.GetConfigParameter("2f6e3968-0403-4994-9098-6e9245699fb3");
-			var currentMeasurementThreshold = await characteristicHelper.GetConfigParameter("2f6e3968-0404-4994-9098-6e9245699fb3");
-			var voltageControllerTimeout = await characteristicHelper.GetConfigParameter("2f6e3968-0405-4994-9098-6e9245699fb3");
-			var voltageControllerThresholdLow = await characteristicHelper.GetConfigParameter("2f6e3968-0406-4994-9098-6e9245699fb3");
-			var voltageControllerThresholdHigh = await characteristicHelper.GetConfigParameter("2f6e3968-0407-4994-9098-6e9245699fb3");
-			var measurementState = await characteristicHelper.GetConfigParameter("2f6e3968-0408-4994-9098-6e9245699fb3");
-			var accelerationToleranceHardware = await characteristicHelper.GetConfigParameter("2f6e3968-0409-4994-9098-6e9245699fb3");
-			var accelerationToleranceSoftware = await characteristicHelper.GetConfigParameter("2f6e3968-040a-4994-9098-6e9245699fb3");
+            var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.ConfigurationParameterServiceId));
+			var currentLimitHardware = await characteristicHelper.GetConfigParameter(AppConstants.ConfigurationParameterC0);
+			var currentLimitSoftware = await characteristicHelper.GetConfigParameter(AppConstants.ConfigurationParameterC1);
+			var currentMeasurementTimeout = await characteristicHelper.GetConfigParameter(AppConstants.ConfigurationParameterC2);
+			var currentMeasurementThreshold = await characteristicHelper.GetConfigParameter(AppConstants.ConfigurationParameterC3);
+			var voltageControllerTimeout = await characteristicHelper.GetConfigParameter(AppConstants.ConfigurationParameterC4);
+			var voltageControllerThresholdLow = await characteristicHelper.GetConfigParameter(AppConstants.ConfigurationParameterC5);
+			var voltageControllerThresholdHigh = await characteristicHelper.GetConfigParameter(AppConstants.ConfigurationParameterC6);
+			var measurementState = await characteristicHelper.GetConfigParameter(AppConstants.ConfigurationParameterC7);
+			var accelerationToleranceHardware = await characteristicHelper.GetConfigParameter(AppConstants.ConfigurationParameterC8);
+			var accelerationToleranceSoftware = await characteristicHelper.GetConfigParameter(AppConstants.ConfigurationParameterC9);
 
 			// Entries are in characteristic order, 0401 first and 040a last.
 			return new List<CommandValueStruct>()
