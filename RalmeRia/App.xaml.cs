@@ -1,3 +1,4 @@
+using RalmeRia.Common;
 using RalmeRia.Helpers;
 using RalmeRia.Pages;
 using RalmeRia.Pages.Service;
@@ -53,7 +54,7 @@ namespace RalmeRia
             else
             {
                 nav = new NorvedexNavigationService();
-                nav.Configure("HomePage", typeof(MainPage));
+                nav.Configure(AppConstants.HomePage, typeof(MainPage));
                 nav.Configure(nameof(ApplicationPage), typeof(ApplicationPage));
                 nav.Configure(nameof(ApplicationDetailPage),typeof(ApplicationDetailPage));
 
@@ -67,7 +68,7 @@ namespace RalmeRia
                 nav.Configure(nameof(LineManagementPowdercostPerJobPage), typeof(LineManagementPowdercostPerJobPage));
                 // These keys differ from the class names, so callers must use the strings as
                 // written; renaming the class leaves the key unchanged.
-                nav.Configure("LineManagementMaintenanceCountersPage", typeof(LineManagementMaintenanceCounterPage));
+                nav.Configure(AppConstants.LineManagementMaintenanceCountersPage, typeof(LineManagementMaintenanceCounterPage));
                 nav.Configure(nameof(LineManagementMultiPowdercostPerJobPage), typeof(LineManagementMultiPowdercostPerJobPage));
 
                 nav.Configure(nameof(ServicePage), typeof(ServicePage));
@@ -78,7 +79,7 @@ namespace RalmeRia
                 nav.Configure(nameof(GlossaryPage), typeof(GlossaryPage));
                 nav.Configure(nameof(WebviewPage), typeof(WebviewPage));
                 nav.Configure(nameof(SettingsPage), typeof(SettingsPage));
-                nav.Configure("NorvedexContactPage", typeof(EditContactNorvedexPage));
+                nav.Configure(AppConstants.NorvedexContactPage, typeof(EditContactNorvedexPage));
 
                 // The factory hands out this same configured instance on every request.
                 SimpleIoc.Default.Register<INavigationService>(() => nav);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using RalmeRia.Common;
 
 namespace RalmeRia.Dtos
 {
@@ -36,20 +37,20 @@ namespace RalmeRia.Dtos
 
         public void RestoreDefaults()
         {
-            Currency = "CHF";
+            Currency = AppConstants.Currency;
             // Numbers are kept as culture-formatted strings, so decimal 10 becomes "10".
-            PowderCostPerKilogram = new decimal(10).ToString();
-            InjectorInsertSleeve = 0.ToString();
-            GunElectrodeHolder = 0.ToString();
-            GunNozzle = 0.ToString();
-            PowderHose = 0.ToString();
+            PowderCostPerKilogram = AppConstants.PowdercostPerKilogram.ToString();
+            InjectorInsertSleeve = AppConstants.InjectorInsertSleeveInHours.ToString();
+            GunElectrodeHolder = AppConstants.GunElectrodeHolderInHours.ToString();
+            GunNozzle = AppConstants.GunNozzleInHours.ToString();
+            PowderHose = AppConstants.PowderHoseInHours.ToString();
             // The lists are replaced, not cleared, so references taken earlier keep the old
             // contents.
             WeightUnits = new List<string> { "kg", "pound" };
             // The selections are taken after the lists are rebuilt so they always name a list
             // entry: "kg" and "Nm³/h".
             SelectedItemWeight = WeightUnits[0];
-            AirUnits = new List<string> { "Nm³/h", "scfm" };
+            AirUnits = new List<string> { AppConstants.NmH, "scfm" };
             SelectedItemAir = AirUnits[0];
         }
     }

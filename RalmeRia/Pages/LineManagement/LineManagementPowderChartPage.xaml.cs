@@ -20,7 +20,7 @@ namespace RalmeRia.Pages.LineManagement
             // before the toolbar handlers, which capture _gattDevice.
             _gattDevice = gattDevice ?? throw new ArgumentNullException(nameof(gattDevice));
             // iOS gets an empty title; other platforms show the device name and the chart name.
-            Vm.Title = (Device.RuntimePlatform == "iOS")
+            Vm.Title = (Device.RuntimePlatform == Device.iOS)
                 ? string.Empty
                 : $"{gattDevice.Name} - {AppResourceStrings.Powderflow}";
 
@@ -49,7 +49,7 @@ namespace RalmeRia.Pages.LineManagement
             {
                 // This overrides the Primary passed above: toolbar items stay in the bar on iOS
                 // and go to the secondary menu elsewhere.
-                Order = (Device.RuntimePlatform == "iOS") ? ToolbarItemOrder.Primary : ToolbarItemOrder.Secondary
+                Order = (Device.RuntimePlatform == Device.iOS) ? ToolbarItemOrder.Primary : ToolbarItemOrder.Secondary
             };
         }
 
