@@ -79,7 +79,7 @@ namespace RalmeRia.Helpers
                 // A shorter last chunk only overwrites the front of the buffer, so its tail keeps
                 // bytes from the previous record. Example: 12 bytes give records of 5, 5 and 2
                 // bytes, and the third record's bytes 2 to 4 come from the second record.
-                var copyByteCount = Math.Min((int)byteArray.Length, bytes.Length - i);
+                var copyByteCount = Math.Min(byteArray.Length, bytes.Length - i);
                 Buffer.BlockCopy(bytes, i, byteArray, 0, copyByteCount);
                 i += copyByteCount;
                 resultList.Add(new ProductivityDataStruct(byteArray));

@@ -22,7 +22,7 @@ namespace RalmeRia.Helpers
         /// </summary>
         public static SfChart CreateChart(string chartTitle, string xAxisText, string yAxisText, Color backgroundColor, Color fontColor, ChartDataViewModel chartDataViewModel, double minimumHeight = double.MinValue, bool animated = true)
         {
-            var chart = new SfChart
+            var sfChart = new SfChart
             {
                 Title =
                 {
@@ -37,7 +37,6 @@ namespace RalmeRia.Helpers
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
 
-            var sfChart = chart;
             if (minimumHeight > double.MinValue)
             {
                 sfChart.MinimumHeightRequest = minimumHeight;
@@ -132,8 +131,7 @@ namespace RalmeRia.Helpers
 
         private static async Task<List<ProductivityDataStruct>> GetProdData(string characteristicId, IBleGattDevice gattDevice)
         {
-            var prodData = await SimpleIoc.Default.GetInstance<ILineManagementPageService>().GetProductivityReport(gattDevice, characteristicId);
-            return prodData;
+            return await SimpleIoc.Default.GetInstance<ILineManagementPageService>().GetProductivityReport(gattDevice, characteristicId);
         }
 
         public static string GetYAxisText()

@@ -62,8 +62,7 @@ namespace RalmeRia.Helpers
             sb.AppendLine(";;;Duration;Total;;Duration;Total");
 
             var csvContent = sb.ToString();
-            var file = await _storageService.WriteStringToFile($"{fileName}_{DateTime.Now:ddMMyyyyHHmmss}.csv".Replace(" ", ""), csvContent);
-            return file;
+            return await _storageService.WriteStringToFile($"{fileName}_{DateTime.Now:ddMMyyyyHHmmss}.csv".Replace(" ", ""), csvContent);
         }
     }
 }

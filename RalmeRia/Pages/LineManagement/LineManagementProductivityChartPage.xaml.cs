@@ -37,8 +37,6 @@ namespace RalmeRia.Pages.LineManagement
             ToolbarItems.Add(toolbarItemDaily);
             ToolbarItems.Add(toolbarItemMonthly);
             ToolbarItems.Add(toolbarItemAnnual);
-
-            _gattDevice = gattDevice;
         }
 
         private ToolbarItem CreateToolbarItem(string title, string characteristicId, string xAxisText, int prio)

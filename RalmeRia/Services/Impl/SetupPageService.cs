@@ -42,11 +42,7 @@ namespace RalmeRia.Services.Impl
         public async Task<IObservable<BleDeviceViewModel>> SearchNearbyOptiStarsAsync()
         {
             var observeResult = await _bleService.SearchNearbyOptiStarsAsync();
-            return observeResult.Select(x =>
-            {
-                var model = new BleDeviceViewModel(x);
-                return model;
-            });
+            return observeResult.Select(x => new BleDeviceViewModel(x));
         }
 
         /// <summary>
@@ -105,8 +101,7 @@ namespace RalmeRia.Services.Impl
 		public async Task<AlarmReportStruct> GetAlarmReport(IBleGattDevice device)
 		{
             var characteristicHelper = new CharacteristicHelper(device, Guid.Parse(AppConstants.AlarmReportingServiceId));
-            var result = await characteristicHelper.GetAlarmReportingData();
-			return result;
+            return await characteristicHelper.GetAlarmReportingData();
 		}
 
 		/// <summary>
