@@ -34,12 +34,12 @@ namespace RalmeRia.Dtos
         /// </summary>
         public byte[] ToByteArray()
         {
-            var d0 = BitConverter.GetBytes(InjectorInsertSleeveElapsedTime).ToArray();
-            var d1 = BitConverter.GetBytes(GunNozzleElapsedTime).ToArray();
-            var d2 = BitConverter.GetBytes(GunElectrodeHolderElapsedTime).ToArray();
-            var d3 = BitConverter.GetBytes(PowderHoseElapsedTime).ToArray();
+            var injectorInsertSleeve = BitConverter.GetBytes(InjectorInsertSleeveElapsedTime).ToArray();
+            var gunNozzle = BitConverter.GetBytes(GunNozzleElapsedTime).ToArray();
+            var gunElectrodeHolder = BitConverter.GetBytes(GunElectrodeHolderElapsedTime).ToArray();
+            var powderHose = BitConverter.GetBytes(PowderHoseElapsedTime).ToArray();
 
-            return d0.Concat(d1).Concat(d2).Concat(d3).ToArray();
+            return injectorInsertSleeve.Concat(gunNozzle).Concat(gunElectrodeHolder).Concat(powderHose).ToArray();
         }
     }
 }
