@@ -10,7 +10,7 @@ namespace RalmeRia.Helpers
     /// </summary>
     public class BaseLogger : ILogger
     {
-        private const string ApplicationName = "Norvedex.E-App";
+        private const string ApplicationName = AppConstants.AppName;
 
         public virtual void Debug(string message)
         {
