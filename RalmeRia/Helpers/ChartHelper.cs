@@ -42,7 +42,7 @@ namespace RalmeRia.Helpers
                 sfChart.MinimumHeightRequest = minimumHeight;
             }
             // Sets a fixed minimum width for Android layout.
-            sfChart.MinimumWidthRequest = 210; // Was necesssary for Android
+            sfChart.MinimumWidthRequest = 210; // Was necessary for Android
 
             //Primary axis with label style properties.
             var primaryCategoryAxis = new CategoryAxis()

@@ -33,7 +33,7 @@ namespace RalmeRia.Services.Impl
         }
 
         /// <summary>
-        /// Gets productivty report for given characteristic
+        /// Gets productivity report for given characteristic
         /// </summary>
         /// <param name="device"></param>
         /// <param name="characteristicId"></param>
